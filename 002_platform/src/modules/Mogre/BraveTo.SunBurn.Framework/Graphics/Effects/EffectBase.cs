@@ -1,0 +1,107 @@
+using BraveTo.SunBurn.Framework.Primitives;
+
+using XnaColor = BraveTo.SunBurn.Framework.Graphics.Color;
+using XnaMatrix = BraveTo.SunBurn.Framework.Primitives.Matrix;
+using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
+using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
+using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
+
+namespace BraveTo.SunBurn.Framework.Graphics.Effects {
+    #region EffectParameterType
+
+    /// <summary>
+    /// Defines the types of parameters that can be stored in an effect.
+    /// </summary>
+    public enum EffectParameterClass {
+        /// <summary>
+        /// The parameter is a scalar variable.
+        /// </summary>
+        Scalar = 0,
+
+        /// <summary>
+        /// The parameter is a vector.
+        /// </summary>
+        Vector = 1,
+
+        /// <summary>
+        /// The parameter is a matrix.
+        /// </summary>
+        Matrix = 2,
+
+        /// <summary>
+        /// The parameter is an object, such as a string or resource.
+        /// </summary>
+        Object = 3
+    }
+
+    #endregion EffectParameterType
+
+    /// <summary>
+    /// Specifies how compiled effects are applied during the course of game.
+    /// </summary>
+    public enum EffectApplyMode {
+        /// <summary>
+        /// Indicates that effects are applied in a mode optimzed for performance.
+        /// </summary>
+        Performance,
+        /// <summary>
+        /// Indicates that effects are applied in a mode optimized for compatibility.
+        /// </summary>
+        Compatibility
+    }
+
+    #region IRenderableEffect
+
+    /// <summary>
+    /// Specifies the required support for an effect that can be rendered from a
+    /// mesh object. 
+    /// </summary>
+    public interface IRenderableEffect {
+        /// <summary>
+        /// Gets or sets the current world transformation.
+        /// </summary>
+        XnaMatrix World { get; set; }
+        /// <summary>
+        /// Gets or sets the current view transformation.
+        /// </summary>
+        XnaMatrix View { get; set; }
+        /// <summary>
+        /// Gets or sets the current projection transformation.
+        /// </summary>
+        XnaMatrix Projection { get; set; }
+
+        /// <summary>
+        /// Sets the world and world-to-object matrices in an effect.
+        /// </summary>
+        /// <param name="world">Object world transformation.</param>
+        /// <param name="worldtoobj">Inverse transpose of the world transformation.</param>
+        void SetWorldAndWorldToObject(ref XnaMatrix world, ref XnaMatrix worldtoobj);
+
+        /// <summary>
+        /// Sets the world and world-to-object matrices in an effect.
+        /// </summary>
+        /// <param name="world">Object world transformation.</param>
+        /// <param name="worldtoobj">Inverse transpose of the world transformation.</param>
+        void SetWorldAndWorldToObject(XnaMatrix world, XnaMatrix worldtoobj);
+
+        /// <summary>
+        /// Sets the view and projection matrices and parameters in an effect.
+        /// </summary>
+        /// <param name="view">View transformation.</param>
+        /// <param name="viewtoworld">Inverse transpose of the view transformation.</param>
+        /// <param name="projection">Projection transformation.</param>
+        /// <param name="projectiontoview">Inverse transpose of the projection transformation.</param>
+        void SetViewAndProjection(ref XnaMatrix view, ref XnaMatrix viewtoworld, ref XnaMatrix projection, ref XnaMatrix projectiontoview);
+
+        /// <summary>
+        /// Sets the view and projection matrices and parameters in an effect.
+        /// </summary>
+        /// <param name="view">View transformation.</param>
+        /// <param name="viewtoworld">Inverse transpose of the view transformation.</param>
+        /// <param name="projection">Projection transformation.</param>
+        /// <param name="projectiontoview">Inverse transpose of the projection transformation.</param>
+        void SetViewAndProjection(XnaMatrix view, XnaMatrix viewtoworld, XnaMatrix projection, XnaMatrix projectiontoview);
+    }
+
+    #endregion IRenderableEffect
+}

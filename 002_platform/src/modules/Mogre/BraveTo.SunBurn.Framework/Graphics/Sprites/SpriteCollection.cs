@@ -1,0 +1,54 @@
+using System;
+using BraveTo.SunBurn.Framework.Debug;
+using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
+using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
+using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
+
+namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
+    #region SpriteSortMode
+
+    /// <summary>
+    /// Specifies the modes in which a collection of sprites can be sorted or not sorted.
+    /// </summary>
+    public enum SpriteSortMode {
+        /// <summary>
+        /// The sprites are not sorted. Rather, they are grouped based on their effect.
+        /// </summary>
+        None,
+        /// <summary>
+        /// The sprites are sorted by effect only.
+        /// </summary>
+        Effect,
+        /// <summary>
+        /// The sprites are sorted by depth value and then effect.
+        /// </summary>
+        DepthAndEffect
+    }
+
+    #endregion SpriteSortMode
+
+    #region ISpriteCollection
+
+    /// <summary>
+    /// Specifies the requirements of a collection of sprites.
+    /// </summary>
+    public interface ISpriteCollection {
+        /// <summary>
+        /// Gets the sprite at the given valid index in the collection.
+        /// </summary>
+        /// <param name="index">Index of the sprite.</param>
+        /// <returns>The sprite at the index.</returns>
+        Sprite this[int index] { get; }
+        /// <summary>
+        /// Gets the amount of sprites in the collection.
+        /// </summary>
+        int Count { get; }
+        /// <summary>
+        /// Sorts the collection based on the given sprite sort mode.
+        /// </summary>
+        /// <param name="mode">Sprite sort mode to use during sorting.</param>
+        void Sort(SpriteSortMode mode);
+    }
+
+    #endregion ISpriteCollection
+}

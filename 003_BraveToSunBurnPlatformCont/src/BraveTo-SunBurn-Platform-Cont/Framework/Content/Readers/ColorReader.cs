@@ -1,0 +1,18 @@
+using BraveTo.SunBurn.Framework.Primitives;
+
+namespace BraveTo.SunBurn.Framework.Content.Readers
+{
+    public class ColorReader : ContentTypeReader<Color>
+    {
+        public override bool SupportsBackgroundLoading
+        {
+            get { return true; }
+        }
+
+        public override object Read(ContentBinaryReader input)
+        {
+            return input.ReadColor();
+        }
+
+    }
+}

@@ -1,0 +1,17 @@
+using BraveTo.SunBurn.Framework.Primitives;
+
+namespace BraveTo.SunBurn.Framework.Content.Readers
+{
+    public class MatrixReader : ContentTypeReader<Matrix>
+    {
+        public override bool SupportsBackgroundLoading
+        {
+            get { return true; }
+        }
+
+        public override object Read(ContentBinaryReader input)
+        {
+            return input.ReadMatrix();
+        }
+    }
+}
