@@ -1,4 +1,3 @@
-using Enchilada.Particles.Editor;
 using BraveTo.SunBurn.Engine.Common;
 using BraveTo.SunBurn.Engine.Components;
 using BraveTo.SunBurn.Engine.Core;

@@ -10,7 +10,6 @@ using BraveTo.SunBurn.Framework.Core;
 using BraveTo.SunBurn.Framework.Graphics;
 using BraveTo.SunBurn.Framework.Graphics.Effects;
 using BraveTo.SunBurn.Framework.Primitives;
-using BraveTo.SunBurn.Framework.Types;
 using BraveTo.SunBurn.Framework.System.Serialization;
 using Enchilada.Particles.Extensions;
 

@@ -1,7 +1,7 @@
 using BraveTo.SunBurn.Framework.System.Serialization;
 namespace Enchilada.Particles.Modifiers
 {
-    public class Alpha2Modifier : IParticleModifier
+    public class Alpha2Modifier : IParticleModifier, IFullSerializable
     {
         private float initialAlpha;
         private float finalAlpha;

@@ -2,7 +2,7 @@ using BraveTo.SunBurn.Framework.Primitives;
 using BraveTo.SunBurn.Framework.System.Serialization;
 namespace Enchilada.Particles.Modifiers
 {
-    public class Color2Modifier : IParticleModifier
+    public class Color2Modifier : IParticleModifier, IFullSerializable
     {
         private Color initialColor;
         private Color finalColor;

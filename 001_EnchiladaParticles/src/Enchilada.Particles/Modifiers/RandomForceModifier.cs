@@ -3,7 +3,7 @@ using BraveTo.SunBurn.Framework.System.Serialization;
 using System;
 namespace Enchilada.Particles.Modifiers
 {
-    public class RandomForceModifier : IParticleModifier
+    public class RandomForceModifier : IParticleModifier, IFullSerializable
     {
         private Vector3Range range;
         private Vector3 particleForce;

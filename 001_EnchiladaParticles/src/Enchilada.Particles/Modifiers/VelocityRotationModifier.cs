@@ -3,7 +3,7 @@ using BraveTo.SunBurn.Framework.System.Serialization;
 using System;
 namespace Enchilada.Particles.Modifiers
 {
-    public class VelocityRotationModifier : IParticleModifier
+    public class VelocityRotationModifier : IParticleModifier, IFullSerializable
     {
         public VelocityRotationModifier() { }
         public void Apply(int index, ref ParticleVertex vertex, float currentTime, float elapsedTime, float duration)

@@ -1,5 +1,4 @@
 using BraveTo.SunBurn.Framework.Graphics;
-using BraveTo.SunBurn.Framework.Graphics.Lighting;
 using BraveTo.SunBurn.Framework.Graphics.Sprites;
 using BraveTo.SunBurn.Framework.Graphics.Textures;
 using BraveTo.SunBurn.Framework.Primitives;

@@ -8,7 +8,7 @@ namespace Enchilada.Particles.Generators
     /// <summary>
     /// Positions the vertices in a sphere shape.
     /// </summary>
-    public class SphereGenerator : IParticleGenerator
+    public class SphereGenerator : IParticleGenerator, IFullSerializable
     {
         static Random r = new Random();
 

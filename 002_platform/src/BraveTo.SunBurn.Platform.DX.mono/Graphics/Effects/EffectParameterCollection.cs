@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Effects
 {
-    public class EffectParameterCollection : System.Collections.ObjectModel.ReadOnlyCollection<EffectParameter>
+    public class EffectParameterCollection : global::System.Collections.ObjectModel.ReadOnlyCollection<EffectParameter>
     {
         /// <summary>
         /// Gets the effect parameter with the specified parameter name, returns null if not found.

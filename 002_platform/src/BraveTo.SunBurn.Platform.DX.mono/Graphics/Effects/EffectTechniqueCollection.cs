@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Effects
 {
-    public class EffectTechniqueCollection : System.Collections.ObjectModel.ReadOnlyCollection<EffectTechnique>
+    public class EffectTechniqueCollection : global::System.Collections.ObjectModel.ReadOnlyCollection<EffectTechnique>
     {
         /// <summary>
         /// Gets the effect technique with the specified name, returns null if not found.

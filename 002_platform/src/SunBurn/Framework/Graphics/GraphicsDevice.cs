@@ -2,7 +2,7 @@ namespace BraveTo.SunBurn.Framework.Graphics
 {
     #region Using Statements
 
-    using System;
+    using global::System;
     using BraveTo.SunBurn.Framework.Core;
     using BraveTo.SunBurn.Framework.Graphics.Buffers;
     using BraveTo.SunBurn.Framework.Graphics.Effects;

@@ -2,10 +2,11 @@ namespace BraveTo.SunBurn.Framework.Graphics
 {
     #region Using Statements
 
-    using System;
+    using global::System;
     using Core;
     using Graphics.Buffers;
     using Graphics.Textures;
+    using Primitives;
     
     #endregion
 

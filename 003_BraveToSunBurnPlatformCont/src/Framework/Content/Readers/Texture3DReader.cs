@@ -1,6 +1,7 @@
 using System;
 using BraveTo.SunBurn.Framework.Core;
 using BraveTo.SunBurn.Framework.Graphics.Textures;
+using BraveTo.SunBurn.Framework.Misc;
 using BraveTo.SunBurn.Framework.System;
 
 namespace BraveTo.SunBurn.Framework.Content.Readers

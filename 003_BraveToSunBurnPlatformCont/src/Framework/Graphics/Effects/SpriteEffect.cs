@@ -41,7 +41,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
         /// Default constructor
         /// </summary>
         public SpriteEffect()
-            : base(Platform.Instance.GraphicsDevice.GetEmbeddedEffectProgram(
+            : base(Embedded.GetEmbeddedEffectProgram(
             "Shaders/DefaultEffect"))
         {
             _projectionParameter = Parameters["WorldViewProjection"];

@@ -1,4 +1,3 @@
-using BraveTo.SunBurn.Framework.Debug;
 
 namespace BraveTo.SunBurn.Framework.Storage {
     #region FileAccessMode

@@ -104,7 +104,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites
                     if (diff < 0)
                         return 1;
                 }
-                int diff2 = x._EffectId - y._EffectId;
+                int diff2 = x.EffectHashCode - y.EffectHashCode;
                 if (diff2 > 0)
                     return 1;
                 if (diff2 < 0)

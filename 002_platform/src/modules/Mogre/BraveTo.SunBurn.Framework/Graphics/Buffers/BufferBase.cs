@@ -1,4 +1,3 @@
-using BraveTo.SunBurn.Framework.Debug;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Buffers {
     /// <summary>

@@ -1,6 +1,6 @@
 using BraveTo.SunBurn.Framework.Primitives;
 
-using XnaColor = BraveTo.SunBurn.Framework.Graphics.Color;
+using XnaColor = BraveTo.SunBurn.Framework.Primitives.Color;
 using XnaMatrix = BraveTo.SunBurn.Framework.Primitives.Matrix;
 using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
 using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;

@@ -1,5 +1,4 @@
 using System;
-using BraveTo.SunBurn.Framework.Debug;
 using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
 using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
 using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
@@ -22,7 +21,11 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
         /// <summary>
         /// The sprites are sorted by depth value and then effect.
         /// </summary>
-        DepthAndEffect
+        DepthAndEffect,
+        /// <summary>
+        /// The sprites are not sorted; they are drawn in the order they were added.
+        /// </summary>
+        Deferred
     }
 
     #endregion SpriteSortMode

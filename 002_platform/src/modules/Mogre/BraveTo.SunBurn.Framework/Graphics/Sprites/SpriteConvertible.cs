@@ -1,4 +1,3 @@
-using BraveTo.SunBurn.Framework.Debug;
 using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
 using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
 using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;

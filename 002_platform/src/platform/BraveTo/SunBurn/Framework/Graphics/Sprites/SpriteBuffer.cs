@@ -193,7 +193,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites
                 -2f / viewport.Height);
             var orthoTranslate = new Vector2(-1, 1);
 
-            vertexDeclaration = VertexFormatHelper.Cache<T>.VertexDeclaration;
+            vertexDeclaration = VertexDeclarationCache<T>.VertexDeclaration;
 
             // sort sprites if needed
             if (sortMode != SpriteSortMode.Deferred)

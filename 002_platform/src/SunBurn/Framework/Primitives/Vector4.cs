@@ -1,0 +1,30 @@
+namespace BraveTo.SunBurn.Framework.Primitives
+{
+    #region Vector4 struct
+
+    /// <summary>
+    /// Four component vector.
+    /// </summary>
+    public struct Vector4
+    {
+        public float X;
+        public float Y;
+        public float Z;
+        public float W;
+
+        public Vector4( float x, float y, float z, float w )
+        {
+            X = x;
+            Y = y;
+            Z = z;
+            W = w;
+        }
+
+        public Vector4( Vector3 v, float w )
+            : this( v.X, v.Y, v.Z, w )
+        {
+        }
+    }
+
+    #endregion
+}

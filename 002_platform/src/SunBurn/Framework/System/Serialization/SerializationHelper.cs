@@ -1,0 +1,158 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace BraveTo.SunBurn.Framework.System.Serialization
+{
+    #region SerializationHelper
+
+    /// <summary>
+    /// Saves and loads objects as XML. Strings, primitives and enums are stored as text, structures
+    /// field by field; other objects and lists keep their concrete type, IFullSerializable objects
+    /// add their own data, lists their items.
+    /// </summary>
+    public static class SerializationHelper
+    {
+        private const string TypeAttribute = "Type";
+        private const string ItemElement = "Item";
+        private const string RootElement = "Object";
+        private const BindingFlags StructFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+
+        #region Public interface
+
+        /// <summary>
+        /// Stores a field's value (a null value is not stored).
+        /// </summary>
+        public static void SerializeFieldOrEnum<T>( ref T field, SerializationData info, string name )
+        {
+            if ( field != null )
+                info.Element.Add( ToElement( name, field ) );
+        }
+
+
+        /// <summary>
+        /// Reads a stored value; the type's default when it was not stored.
+        /// </summary>
+        public static T DeserializeField<T>( SerializationData info, string name )
+        {
+            XElement element = info.Element.Element( XmlConvert.EncodeLocalName( name ) );
+            return element == null ? default( T ) : (T)FromElement( element, typeof( T ) );
+        }
+
+
+        /// <summary>
+        /// Reads a stored enum value; the enum's default when it was not stored.
+        /// </summary>
+        public static T DeserializeEnum<T>( SerializationData info, string name )
+        {
+            return DeserializeField<T>( info, name );
+        }
+
+
+        /// <summary>
+        /// Saves an object to an XML string.
+        /// </summary>
+        public static string SaveToXml( object obj )
+        {
+            return ToElement( RootElement, obj ).ToString();
+        }
+
+
+        /// <summary>
+        /// Saves an object as XML to a stream (the stream stays open).
+        /// </summary>
+        public static void SaveToStream( object obj, Stream stream )
+        {
+            ToElement( RootElement, obj ).Save( stream );
+        }
+
+
+        /// <summary>
+        /// Loads an object from an XML string.
+        /// </summary>
+        public static T LoadFromXml<T>( string xml )
+        {
+            return (T)FromElement( XElement.Parse( xml ), typeof( T ) );
+        }
+
+        #endregion
+
+
+        #region Implementation
+
+        private static XElement ToElement( string name, object value )
+        {
+            XElement element = new XElement( XmlConvert.EncodeLocalName( name ) );
+            if ( value == null )
+                return element;
+
+            Type type = value.GetType();
+            if ( value is string || type.IsPrimitive || type.IsEnum )
+                element.Value = Convert.ToString( value, CultureInfo.InvariantCulture );
+            else if ( type.IsValueType )
+            {
+                foreach ( FieldInfo field in type.GetFields( StructFields ) )
+                    element.Add( ToElement( field.Name, field.GetValue( value ) ) );
+            }
+            else
+            {
+                element.SetAttributeValue( TypeAttribute, type.AssemblyQualifiedName );
+
+                if ( value is IFullSerializable )
+                    ( (IFullSerializable)value ).GetObjectData( new SerializationData( element ) );
+                else if ( value is IList )
+                {
+                    foreach ( object item in (IList)value )
+                        element.Add( ToElement( ItemElement, item ) );
+                }
+            }
+            return element;
+        }
+
+
+        private static object FromElement( XElement element, Type type )
+        {
+            XAttribute typeName = element.Attribute( TypeAttribute );
+            if ( typeName != null )
+                type = Type.GetType( typeName.Value, true );
+
+            if ( type == typeof( string ) )
+                return element.Value;
+            if ( type.IsEnum )
+                return Enum.Parse( type, element.Value );
+            if ( type.IsPrimitive )
+                return Convert.ChangeType( element.Value, type, CultureInfo.InvariantCulture );
+            if ( !type.IsValueType && typeName == null )
+                return null;
+
+            object value = Activator.CreateInstance( type, true );
+            if ( type.IsValueType )
+            {
+                foreach ( FieldInfo field in type.GetFields( StructFields ) )
+                {
+                    XElement child = element.Element( XmlConvert.EncodeLocalName( field.Name ) );
+                    if ( child != null )
+                        field.SetValue( value, FromElement( child, field.FieldType ) );
+                }
+            }
+            else if ( value is IFullSerializable )
+                ( (IFullSerializable)value ).SetObjectData( new SerializationData( element ) );
+            else if ( value is IList )
+            {
+                Type itemType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof( object );
+                foreach ( XElement item in element.Elements( ItemElement ) )
+                    ( (IList)value ).Add( FromElement( item, itemType ) );
+            }
+            return value;
+        }
+
+        #endregion
+    }
+
+    #endregion
+}

@@ -1,0 +1,64 @@
+// Stand-in for the SunBurn engine (not rebuilt): the manager interfaces and the provider that holds managers.
+using System;
+
+namespace BraveTo.SunBurn.Engine.Core
+{
+    /// <summary>
+    /// A service kept by a scene interface: entities are told which service took them in.
+    /// </summary>
+    public interface IManagerService
+    {
+        /// <summary>
+        /// The type the manager is looked up by.
+        /// </summary>
+        Type ManagerType { get; }
+
+        /// <summary>
+        /// Managers are processed from the lowest order to the highest.
+        /// </summary>
+        int ManagerProcessOrder { get; set; }
+    }
+
+    /// <summary>
+    /// A manager owned by a scene interface.
+    /// </summary>
+    public interface IManager : IManagerService
+    {
+        /// <summary>
+        /// The scene interface that owns this manager.
+        /// </summary>
+        IManagerServiceProvider OwnerSceneInterface { get; }
+
+        /// <summary>
+        /// Applies the user's system preferences.
+        /// </summary>
+        void ApplyPreferences( ISystemPreferences preferences );
+
+        /// <summary>
+        /// Removes everything the manager holds.
+        /// </summary>
+        void Clear();
+
+        /// <summary>
+        /// Releases what the manager loaded.
+        /// </summary>
+        void Unload();
+    }
+
+    /// <summary>
+    /// Holds managers and hands them out by type.
+    /// </summary>
+    public interface IManagerServiceProvider
+    {
+        /// <summary>
+        /// Adds a manager; it is processed by its <see cref="IManagerService.ManagerProcessOrder"/>.
+        /// </summary>
+        void AddManager( IManager manager );
+
+        /// <summary>
+        /// Gets the manager of the given type; when <paramref name="required"/> and none is found an exception is thrown,
+        /// otherwise null is returned.
+        /// </summary>
+        T GetManager<T>( bool required ) where T : class;
+    }
+}
