@@ -33,13 +33,19 @@ namespace ContentBuilding
                 Write7BitEncodedInt( Data, 0 );
                 return;
             }
+            Write7BitEncodedInt( Data, AddReader( readerTypeName ) + 1 );
+        }
+
+        /// <summary>Lists a reader (as the pipeline lists the readers a reader uses); returns its 0-based index.</summary>
+        public int AddReader( string readerTypeName )
+        {
             int index = _Readers.IndexOf( readerTypeName );
             if ( index < 0 )
             {
                 _Readers.Add( readerTypeName );
                 index = _Readers.Count - 1;
             }
-            Write7BitEncodedInt( Data, index + 1 );
+            return index;
         }
 
         /// <summary>Writes an object: its header, then its body.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using BraveTo.SunBurn.Engine.Asset;
 using BraveTo.SunBurn.Engine.Core;
 using BraveTo.SunBurn.Engine.Editor;
 using BraveTo.SunBurn.Engine.Rendering;

@@ -117,7 +117,7 @@ namespace GameLibrary
         /// </summary>
         public GamePadState GetGamePad( PlayerIndex playerIndex )
         {
-            return Platform.Instance.InputDevice.GamePadStates.GetByPlayerNumber( ( int )playerIndex );
+            return Platform.Instance.InputDevice.GetGamePadStates().GetByPlayerNumber( ( int )playerIndex );
         }
 
         public override void Dispose()

@@ -1,4 +1,4 @@
-using Microsoft.Xna.Framework;
+using PlayerIndex = Microsoft.Xna.Framework.PlayerIndex;
 using BraveTo.SunBurn.Framework.Core;
 using BraveTo.SunBurn.Framework.Graphics.Sprites;
 using BraveTo.SunBurn.Framework.Input;
@@ -11,12 +11,13 @@ namespace GameLibrary
     /// </summary>
     public class MainMenuScreen : GameScreen
     {
-        private SpriteBatch spriteBatch = new SpriteBatch();
+        private SpriteBatch spriteBatch;
         private bool aWasPressed = true;
         private bool generating;
 
         public override void LoadContent()
         {
+            spriteBatch = new SpriteBatch();
             BaseGameProgram.Instance.MusicManager.Play();
         }
 

@@ -1,4 +1,4 @@
-using Microsoft.Xna.Framework;
+using PlayerIndex = Microsoft.Xna.Framework.PlayerIndex;
 using Microsoft.Xna.Framework.GamerServices;
 using BraveTo.SunBurn.Framework.Core;
 using BraveTo.SunBurn.Framework.Graphics.Sprites;
@@ -13,12 +13,13 @@ namespace GameLibrary
     /// </summary>
     public class StartScreen : GameScreen
     {
-        private SpriteBatch spriteBatch = new SpriteBatch();
+        private SpriteBatch spriteBatch;
         private bool[] startWasPressed = new bool[4];
         private bool loadingSave;
 
         public override void LoadContent()
         {
+            spriteBatch = new SpriteBatch();
             BaseGameProgram program = BaseGameProgram.Instance;
             if( !program.loadingThreadStarted )
             {

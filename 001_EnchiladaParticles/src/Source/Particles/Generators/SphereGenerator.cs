@@ -33,6 +33,7 @@ namespace Enchilada.Particles.Generators
             vertex.Rotation = emitter.InitialRotation.NextValue();
 
             Vector3 direction = r.NextVector3(-Vector3.One, Vector3.One);
+            direction.Normalize();
             float distance = radius;
             if (!surface)
             {

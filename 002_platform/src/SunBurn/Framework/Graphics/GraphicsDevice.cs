@@ -313,6 +313,7 @@ namespace BraveTo.SunBurn.Framework.Graphics
             {
                 OnDisposing();
                 Dispose(true);
+                IsDisposed = true;
             }
         }
 

@@ -10,11 +10,12 @@ namespace BraveTo.SunBurn.Framework.Misc
     {
         public override void Clear()
         {
+            int lost = _LostObjectCount;
             FreeAll();
             foreach (T value in _UnusedObjectPool)
                 value.Dispose();
             _UnusedObjectPool.Clear();
-            if(_LostObjectCount > 0)
+            if(lost > 0)
                 throw new Exception("Some tracked pool objects were not disposed.");
         }
 

@@ -231,7 +231,6 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites
                 if ( character == '\r' )
                 {
                     // Carriage returns are explictily no-operations.
-                    charmap = null;
                 }
                 else if ( character == '\n' )
                 {
