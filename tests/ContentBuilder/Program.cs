@@ -27,6 +27,8 @@ namespace ContentBuilding
         {
             string root = args.Length > 0 ? args[0] : ".";
             WritePlatformDatabase( Path.Combine( root, "003_BraveToSunBurnPlatformCont", "Content" ) );
+            WriteParticlesDatabase( Path.Combine( root, "001_EnchiladaParticles", "Content" ) );
+            GameContent.WriteGameDatabase( Path.Combine( root, "004_AvatarHollowXbox360Release", "Content" ) );
         }
 
 
@@ -43,6 +45,77 @@ namespace ContentBuilding
                 { "Shaders/DefaultEffect", FxAsset( DefaultEffectByteCode() ) },
             } );
             Console.WriteLine( "Wrote " + Path.Combine( folder, "BraveTo.SunBurn.Platform.xdb" ) );
+        }
+
+
+        /// <summary>
+        /// GameContent.xdb (the particle plug-in): Effects/ParticleEffect, Particles/point (a blank 1x1 placeholder)
+        /// and Effects/PostProcessing/RestoreDepth.
+        /// </summary>
+        public static void WriteParticlesDatabase( string folder )
+        {
+            XnbWriter point = new XnbWriter();
+            point.WriteObject( "Microsoft.Xna.Framework.Content.Texture2DReader", w =>
+            {
+                w.Write( (int)SurfaceFormat.Color );
+                w.Write( 1 );
+                w.Write( 1 );
+                w.Write( 1 );
+                w.Write( 4 );
+                w.Write( new byte[] { 255, 255, 255, 255 } );
+            } );
+
+            Directory.CreateDirectory( folder );
+            XdbWriter.Write( Path.Combine( folder, "GameContent.xdb" ), new Dictionary<string, byte[]>
+            {
+                { "Effects/ParticleEffect", FxAsset( PlainEffectByteCode( new[] { "View", "Projection" }, new[] { "CurrentTime", "FrameCount", "FramesPerSecond" },
+                    new[] { "AspectRatio" }, new[] { "Texture" }, "SphericalBillboardParticleTechnique", "NonBillboardParticleTechnique" ) ) },
+                { "Particles/point", point.ToArray() },
+                { "Effects/PostProcessing/RestoreDepth", FxAsset( PlainEffectByteCode( new[] { "Projection", "InvProjection" }, new[] { "FarPlane" },
+                    new string[0], new[] { "DepthMap", "DiffuseMap" }, "RestoreDepth" ) ) },
+            } );
+            Console.WriteLine( "Wrote " + Path.Combine( folder, "GameContent.xdb" ) );
+        }
+
+
+        /// <summary>
+        /// An SGFXO effect with blank shader code: matrix, float and float2 parameters in one constant buffer, and
+        /// techniques that each read the buffer and the named textures (slots in order, a clamped linear sampler each).
+        /// </summary>
+        public static byte[] PlainEffectByteCode( string[] matrices, string[] floats, string[] float2s, string[] textures, params string[] techniques )
+        {
+            var effect = new IntermediateEffect.Effect();
+            effect.Shaders.Add( new IntermediateEffect.ShaderBytecode { Type = IntermediateEffect.ShaderBytecode.ShaderType.VertexShader, Bytecode = new byte[0] } );
+            effect.Shaders.Add( new IntermediateEffect.ShaderBytecode { Type = IntermediateEffect.ShaderBytecode.ShaderType.PixelShader, Bytecode = new byte[0] } );
+
+            var buffer = new IntermediateEffect.ConstantBuffer { Name = "Parameters" };
+            foreach ( string name in matrices )
+                AddMember( buffer, name, EffectParameterClass.Matrix, 4, 4 );
+            foreach ( string name in floats )
+                AddMember( buffer, name, EffectParameterClass.Scalar, 1, 1 );
+            foreach ( string name in float2s )
+                AddMember( buffer, name, EffectParameterClass.Vector, 2, 1 );
+            effect.ConstantBuffers[buffer.Name] = buffer;
+
+            foreach ( string name in techniques )
+            {
+                var technique = new IntermediateEffect.Technique { Name = name, VertexShaderIndex = 0, PixelShaderIndex = 1 };
+                technique.VertexShaderConstantBuffers["Parameters"] = 0;
+                technique.PixelShaderConstantBuffers["Parameters"] = 0;
+                for ( int i = 0; i < textures.Length; i++ )
+                {
+                    technique.Textures[textures[i]] = new IntermediateEffect.TextureMember { Name = textures[i], Slot = i };
+                    technique.TextureOriginalNameRemappings[textures[i] + "Sampler"] = textures[i];
+                    technique.SamplerStates[textures[i] + "Sampler"] = i;
+                    effect.SamplerStates[textures[i] + "Sampler"] = new IntermediateEffect.SamplerState { Name = textures[i] + "Sampler", AddressU = TextureAddressMode.Clamp, AddressV = TextureAddressMode.Clamp, AddressW = TextureAddressMode.Clamp, Filter = TextureFilter.Linear };
+                }
+                effect.Techniques[name] = technique;
+            }
+
+            MemoryStream stream = new MemoryStream();
+            using ( BinaryWriter writer = new BinaryWriter( stream ) )
+                effect.Write( writer );
+            return stream.ToArray();
         }
 
         #endregion

@@ -7,6 +7,7 @@ using BraveTo.SunBurn.Framework.Driver.Xna;
 using BraveTo.SunBurn.Framework.Driver.Xna.Graphics;
 using BraveTo.SunBurn.Framework.Graphics;
 using BraveTo.SunBurn.Framework.Graphics.Buffers;
+using BraveTo.SunBurn.Framework.Graphics.Effects;
 using BraveTo.SunBurn.Framework.Graphics.Sprites;
 using BraveTo.SunBurn.Framework.Graphics.Textures;
 using BraveTo.SunBurn.Framework.Primitives;
@@ -224,19 +225,27 @@ namespace Framework.Tests
         }
 
         [Fact]
-        public void ExternalReferenceLoadsTheOtherAssetBesideTheMainOne()
+        public void ExternalReferenceLoadsTheOtherAssetThroughTheDatabase()
         {
             using ( new XNAPlatform( GraphicsProfile.Any ) )
             {
                 ContentDatabase db = Database( "Job3External", new Dictionary<string, byte[]>
                 {
-                    { "Models/Ship", Xnb( Reader + "ExternalReferenceReader", w => w.Write( "../Textures/Hull" ) ) },
-                    { "Textures/Hull", Xnb( Reader + "StringReader", w => w.Write( "hull" ) ) },
+                    { "Models/Ship", Xnb( Reader + "BasicEffectReader", w =>
+                        {
+                            w.Write( "../Textures/Hull" );
+                            foreach ( float f in new float[] { 1, 0.5f, 0.25f, 0, 0, 1, 1, 1, 1, 16, 0.5f } )
+                                w.Write( f );
+                            w.Write( false );
+                        } ) },
+                    { "Textures/Hull", Xnb( Reader + "Texture2DReader", w => WriteTexture( w, new byte[8] ) ) },
                 } );
 
-                string hull = db.Load<string>( "Models/Ship" );
-                Assert.Equal( "hull", hull );
-                Assert.Same( hull, db.Load<string>( "Textures/Hull" ) );
+                DefaultEffect ship = Assert.IsType<DefaultEffect>( db.Load<Effect>( "Models/Ship" ) );
+                Assert.Same( db.Load<Texture2D>( "Textures/Hull" ), ship.Texture );
+                Assert.Equal( new Vector3( 1, 0.5f, 0.25f ), ship.DiffuseColor );
+                Assert.Equal( new Vector3( 0, 0, 1 ), ship.EmissiveColor );
+                Assert.Equal( 0.5f, ship.Alpha );
             }
         }
 
@@ -302,6 +311,21 @@ namespace Framework.Tests
                             foreach ( float f in vertices )
                                 w.Write( f );
                         }, Reader + "VertexDeclarationReader" ) },
+                    { "Cube", Xnb( Reader + "TextureCubeReader", w =>
+                        {
+                            w.Write( (int)SurfaceFormat.Color ); w.Write( 1 ); w.Write( 1 );
+                            for ( byte face = 0; face < 6; face++ )
+                            {
+                                w.Write( 4 );
+                                w.Write( new[] { face, face, face, face } );
+                            }
+                        } ) },
+                    { "Volume", Xnb( Reader + "Texture3DReader", w =>
+                        {
+                            w.Write( (int)SurfaceFormat.Color ); w.Write( 1 ); w.Write( 1 ); w.Write( 2 ); w.Write( 1 );
+                            w.Write( 8 );
+                            w.Write( level0 );
+                        } ) },
                     { "Indices", Xnb( Reader + "IndexBufferReader", w =>
                         {
                             w.Write( true );
@@ -319,6 +343,15 @@ namespace Framework.Tests
                 read = new byte[4];
                 texture.GetData( 1, read, 0, 4 );
                 Assert.Equal( level1, read );
+
+                byte[] face = new byte[4];
+                Assert.IsType<XNATextureCube>( db.Load<TextureCube>( "Cube" ) ).GetData( CubeMapFace.NegativeZ, 0, face );
+                Assert.Equal( new byte[] { 5, 5, 5, 5 }, face );
+                XNATexture3D volume = Assert.IsType<XNATexture3D>( db.Load<Texture3D>( "Volume" ) );
+                Assert.Equal( 2, volume.Depth );
+                read = new byte[8];
+                volume.GetData( 0, read );
+                Assert.Equal( level0, read );
 
                 XNAVertexBuffer vertexBuffer = Assert.IsType<XNAVertexBuffer>( db.Load<VertexBuffer>( "Vertices" ) );
                 Assert.Equal( 2, vertexBuffer.VertexCount );

@@ -52,7 +52,8 @@ namespace Framework.Tests
                 effect.Apply();
 
                 Assert.Equal( technique, Technique( effect ) );
-                Assert.Same( effect.Texture, ( (XNAGraphicsDevice)platform.GraphicsDevice ).Textures[0] );
+                Assert.Same( effect.Texture, Value( effect, "Texture1Texture" ) );
+                Assert.Same( effect.LightingTexture, Value( effect, "Texture2Texture" ) );
             }
         }
 
@@ -62,17 +63,17 @@ namespace Framework.Tests
             using ( new XNAPlatform( GraphicsProfile.Any ) )
             {
                 DefaultEffect effect = new DefaultEffect();
-                Matrix world = Matrix.CreateRotationY( MathHelper.PiOver2 ) * Matrix.CreateTranslation( 1, 2, 3 );
-                Matrix view = Matrix.CreateTranslation( 0, 0, -10 );
-                Matrix projection = Matrix.CreateScale( 2 );
+                Matrix world = Matrix.CreateScale( 2, 4, 0.5f ) * Matrix.CreateTranslation( new Vector3( 1, 2, 3 ) );
+                Matrix view = Matrix.CreateTranslation( new Vector3( 0, 0, -10 ) );
+                Matrix projection = Matrix.CreateScale( 2, 2, 1 );
                 effect.World = world;
                 effect.View = view;
                 effect.Projection = projection;
                 effect.DiffuseColor = new Vector3( 0.5f, 0.25f, 1 );
                 effect.Alpha = 0.75f;
-                effect.AmbientLightColor = new Vector3( 0.1f, 0.2f, 0.3f );
-                effect.EmissiveColor = new Vector3( 0.3f, 0.2f, 0.1f );
-                effect.DirectionalLightDirection = new Vector3( 1, 0, 0 );
+                effect.AmbientLightColor = new Vector3( 0.25f, 0.5f, 0 );
+                effect.EmissiveColor = new Vector3( 0.5f, 0.25f, 1 );
+                effect.DirectionalLightDirection = new Vector3( 1, 1, 1 );
                 effect.DirectionalLightColor = new Vector3( 1, 1, 0 );
                 effect.FogStart = 10;
                 effect.FogEnd = 20;
@@ -82,16 +83,17 @@ namespace Framework.Tests
 
                 Assert.Equal( world * view * projection, Value( effect, "WorldViewProjection" ) );
                 Assert.Equal( new Vector4( 0.5f, 0.25f, 1, 0.75f ), Value( effect, "MaterialColor" ) );
-                Assert.Equal( new Vector3( 0.4f, 0.4f, 0.4f ).ToString(), Value( effect, "AmbientLightColor" ).ToString() );
+                Assert.Equal( new Vector3( 0.75f, 0.75f, 1 ), Value( effect, "AmbientLightColor" ) );
                 Vector3 direction = (Vector3)Value( effect, "DirectionalLightDirection_ObjectSpace" );
-                Assert.Equal( new Vector3( 0, 0, 1 ).ToString(), new Vector3( (float)System.Math.Round( direction.X, 4 ), (float)System.Math.Round( direction.Y, 4 ), (float)System.Math.Round( direction.Z, 4 ) ).ToString() );
+                Assert.Equal( new[] { 0.5, 0.25, 2 }, new[] { System.Math.Round( direction.X, 5 ), System.Math.Round( direction.Y, 5 ), System.Math.Round( direction.Z, 5 ) } );
                 Assert.Equal( new Vector3( 1, 1, 0 ), Value( effect, "DirectionalLightColor" ) );
                 Assert.Equal( new Vector3( 0, 0, 1 ), Value( effect, "FogColor" ) );
                 Assert.Equal( 0.5f, Value( effect, "AlphaClipReference" ) );
 
-                // fog vector: world-view's third column and the fog start over (start - end)
+                // fog vector: world-view's third column and the fog start, over (start - end)
                 Matrix worldView = world * view;
-                Assert.Equal( new Vector4( worldView.M13, worldView.M23, worldView.M33, worldView.M43 + 10 ) * ( 1f / -10 ), Value( effect, "FogMatrix" ) );
+                float m = 1f / ( 10f - 20f );
+                Assert.Equal( new Vector4( worldView.M13 * m, worldView.M23 * m, worldView.M33 * m, ( worldView.M43 + 10 ) * m ), Value( effect, "FogMatrix" ) );
             }
         }
 
@@ -106,13 +108,13 @@ namespace Framework.Tests
                 Assert.Same( texture, effect.Texture );
                 Assert.NotSame( effect, NewTexture( platform ).GetEffect<SpriteEffect>() );
 
-                Matrix projection = Matrix.CreateOrthographicOffCenter( 0, 640, 480, 0, 0, 1 );
+                Matrix projection = Matrix.CreateScale( 2f / 640, -2f / 480, 1 );
                 effect.Projection = projection;
                 effect.Apply();
 
                 Assert.Equal( "Sprite", Technique( effect ) );
                 Assert.Equal( projection, Value( effect, "WorldViewProjection" ) );
-                Assert.Same( texture, ( (XNAGraphicsDevice)platform.GraphicsDevice ).Textures[0] );
+                Assert.Same( texture, Value( effect, "Texture1Texture" ) );
             }
         }
     }

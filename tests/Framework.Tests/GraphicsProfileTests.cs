@@ -60,28 +60,15 @@ namespace Framework.Tests
                 Action verify;
                 switch ( kind )
                 {
-                    case "Texture2D":
-                        Texture2D texture = device.CreateTexture2D( size, 1, mipMap, false, SurfaceFormat.Color, false );
-                        verify = () => profile.VerifySupport( texture );
-                        break;
-                    case "RenderTarget2D":
-                        RenderTarget2D target = device.CreateRenderTarget2D( size, 1, mipMap, SurfaceFormat.Color, DepthFormat.None, 0 );
-                        verify = () => profile.VerifySupport( target );
-                        break;
-                    case "TextureCube":
-                        TextureCube cube = device.CreateTextureCube( size, mipMap, false, SurfaceFormat.Color, false );
-                        verify = () => profile.VerifySupport( cube );
-                        break;
-                    case "RenderTargetCube":
-                        RenderTargetCube cubeTarget = device.CreateRenderTargetCube( size, mipMap, SurfaceFormat.Color, DepthFormat.None );
-                        verify = () => profile.VerifySupport( cubeTarget );
-                        break;
-                    case "Texture3D":
-                        Texture3D volume = device.CreateTexture3D( size, 1, 1, mipMap, false, SurfaceFormat.Color, false );
-                        verify = () => profile.VerifySupport( volume );
-                        break;
-                    case "BlendWriteChannels":
-                    case "BlendSeparateAlpha":
+                    case "Texture2D": { var t = device.CreateTexture2D( size, 1, mipMap, false, SurfaceFormat.Color, false ); verify = () => profile.VerifySupport( t ); break; }
+                    case "RenderTarget2D": { var t = device.CreateRenderTarget2D( size, 1, mipMap, SurfaceFormat.Color, DepthFormat.None, 0 ); verify = () => profile.VerifySupport( t ); break; }
+                    case "TextureCube": { var t = device.CreateTextureCube( size, mipMap, false, SurfaceFormat.Color, false ); verify = () => profile.VerifySupport( t ); break; }
+                    case "RenderTargetCube": { var t = device.CreateRenderTargetCube( size, mipMap, SurfaceFormat.Color, DepthFormat.None ); verify = () => profile.VerifySupport( t ); break; }
+                    case "Texture3D": { var t = device.CreateTexture3D( size, 1, 1, mipMap, false, SurfaceFormat.Color, false ); verify = () => profile.VerifySupport( t ); break; }
+                    case "IndexBuffer32": { var t = device.CreateIndexBuffer( true, 3, false ); verify = () => profile.VerifySupport( t ); break; }
+                    case "RenderTargets": verify = () => profile.VerifyRenderTargetSupport( size ); break;
+                    default:
+                    {
                         BlendState blend = device.CreateBlendState();
                         if ( kind == "BlendWriteChannels" )
                             blend.ColorWriteChannels = ColorWriteChannels.Red;
@@ -89,13 +76,7 @@ namespace Framework.Tests
                             blend.AlphaDestinationBlend = Blend.One;
                         verify = () => profile.VerifySupport( blend );
                         break;
-                    case "IndexBuffer32":
-                        var indices = device.CreateIndexBuffer( true, 3, false );
-                        verify = () => profile.VerifySupport( indices );
-                        break;
-                    default:
-                        verify = () => profile.VerifyRenderTargetSupport( size );
-                        break;
+                    }
                 }
 
                 if ( supported )

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using AvatarAnimationCore;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using BraveTo.SunBurn.Engine.Core;
-using BraveTo.SunBurn.Engine.Models;
 using BraveTo.SunBurn.Framework.Content;
 using BraveTo.SunBurn.Framework.Primitives;
 

@@ -13,8 +13,8 @@ namespace Enchilada.Particles
             float distance = getDistance(particles[middle * 4].Position);
             while (l <= r)
             {
-                while ((cameraPosition - particles[l * 4].Position).Length() < distance) { l++; }
-                while ((cameraPosition - particles[r * 4].Position).Length() > distance) { r--; }
+                while ((cameraPosition - particles[l * 4].Position).Length() > distance) { l++; }
+                while ((cameraPosition - particles[r * 4].Position).Length() < distance) { r--; }
                 if (l <= r)
                 {
 

@@ -105,7 +105,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         public override int ReferenceStencil { get; set; }
         public override Rectangle ScissorRectangle { get; set; }
         public override Viewport Viewport { get; set; }
-        public override Vector2 PixelCenterOffset { get { return new Vector2( 0.5f, 0.5f ); } }
+        public override Vector2 PixelCenterOffset { get { return Vector2.Zero; } }
 
         public override BlendState BlendState
         {

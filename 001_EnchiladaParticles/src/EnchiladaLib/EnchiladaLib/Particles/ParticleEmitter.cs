@@ -772,7 +772,7 @@ namespace Enchilada.Particles
             int emittedParticleCount = (firstActiveParticle < firstFreeParticle) ? (firstFreeParticle - firstActiveParticle) :
                 (firstFreeParticle + (maxParticles - firstActiveParticle));
 
-            ParticleSort.Sort(cameraPosition, sortedVertexArray, 0, emittedParticleCount);
+            ParticleSort.Sort(cameraPosition, sortedVertexArray, 0, emittedParticleCount - 1);
         }
 
         #endregion Updating/Retiring
