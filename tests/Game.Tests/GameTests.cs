@@ -97,6 +97,12 @@ namespace Game.Tests
             return player;
         }
 
+        /// <summary>A private field of the game's object (what it keeps for drawing).</summary>
+        static object Field( object o, string name )
+        {
+            return o.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( o );
+        }
+
         #endregion
 
         #region Jobs 1, 2, 4, 8: the program
@@ -285,10 +291,8 @@ namespace Game.Tests
                 Assert.Equal( 1, player.avatarRenderer.DrawCount );
                 Assert.Equal( new Vector3( 0.3f, 0.3f, 0.3f ), player.avatarRenderer.AmbientLightColor );
                 Assert.Equal( new Vector3( 0.8f, 0.8f, 0.7f ), player.avatarRenderer.LightColor );
-                XNAGraphicsDevice device = ( XNAGraphicsDevice )platform.GraphicsDevice;
-                Assert.Equal( 12, device.PrimitivesDrawn );
-                Console.Error.WriteLine( "DBG " + ( device.CurrentEffectProgram == null ) + " " + ( device.CurrentEffectProgram?.Parameters["WorldViewProjection"] == null ) + " " + ( ( XNAEffectParameter )device.CurrentEffectProgram?.Parameters["WorldViewProjection"] )?.Value );
-                Primitives.Matrix world = ( Primitives.Matrix )( ( XNAEffectParameter )device.CurrentEffectProgram.Parameters["WorldViewProjection"] ).Value;
+                Assert.Equal( 12, ( ( XNAGraphicsDevice )platform.GraphicsDevice ).PrimitivesDrawn );
+                Primitives.Matrix world = ( ( BraveTo.SunBurn.Framework.Graphics.Effects.DefaultEffect )Field( Field( player, "itemRenderer" ), "effect" ) ).World;
                 Matrix hand = player.bonesWorldSpace[Item.HandBone];
                 Assert.Equal( new[] { hand.M41, hand.M42, hand.M43, 0.8f }, new[] { world.M41, world.M42, world.M43, world.M33 } );
             }
@@ -319,7 +323,7 @@ namespace Game.Tests
                 press( new[] { Buttons.LeftShoulder } );
                 GamePad.SetState( PlayerIndex.One );
 
-                float[] offsets = ( float[] )typeof( ItemWorldHelper ).GetField( "offsets", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( helper );
+                float[] offsets = ( float[] )Field( helper, "offsets" );
                 Assert.Equal( new[] { 0.02f, -0.01f, 0, 0, 0, 0 }, offsets.Select( o => ( float )Math.Round( o, 4 ) ) );
 
                 helper.Draw();
