@@ -108,7 +108,7 @@ namespace Game.Tests
         #region Jobs 1, 2, 4, 8: the program
 
         [Fact]
-        public void MainStartsAt720pWithAnimationsPlayerStorageAndContentLoadedOnItsThread()
+        public void MainStartsAt720pWithAnimationsPlayerStorageAndContentLoaded()
         {
             IPresentationParameters parameters = null;
             Play( Step( () => { parameters = Platform.Instance.GraphicsDevice.PresentationParameters; return Loaded(); } ) );
@@ -260,7 +260,7 @@ namespace Game.Tests
                 w.Write( 5 );
                 foreach ( float f in new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 1, 2, 3, 1 } )
                     w.Write( f );
-                w.Write( 0.5 );
+                w.Write( 500.0 );
             } );
             XnbWriter blend = new XnbWriter();
             blend.WriteObject( string.Format( reader, "AvatarBlendedAnimationDataReader" ), w => { } );

@@ -22,7 +22,7 @@ namespace AvatarHollow_Xbox360Release
             AvatarKeyFrame frame = new AvatarKeyFrame();
             frame.Bone = cbr.ReadInt32();
             GameLibrary.XnaMathUtil.toXnaMatrix(cbr.ReadMatrix(), ref frame.Transform);
-            frame.Time = TimeSpan.FromSeconds(cbr.ReadDouble());
+            frame.Time = TimeSpan.FromMilliseconds(cbr.ReadDouble());
 
             return frame;
         }
