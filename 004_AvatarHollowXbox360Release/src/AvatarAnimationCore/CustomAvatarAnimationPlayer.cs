@@ -14,10 +14,8 @@ namespace AvatarAnimationCore
     {
         #region Fields
 
-        private string name;
         private TimeSpan length;
         private IList<AvatarKeyFrame> keyframes;
-        private IList<AvatarExpressionKeyFrame> expressionFrames;
 
         private TimeSpan currentPosition;
         private Matrix[] boneTransforms = new Matrix[AvatarRenderer.BoneCount];
@@ -36,10 +34,8 @@ namespace AvatarAnimationCore
         /// <param name="expressionFrames">The facial expression keyframes, or null.</param>
         public CustomAvatarAnimationPlayer( string name, TimeSpan length, IList<AvatarKeyFrame> keyframes, IList<AvatarExpressionKeyFrame> expressionFrames )
         {
-            this.name = name;
             this.length = length;
             this.keyframes = keyframes;
-            this.expressionFrames = expressionFrames;
             boneTransformsReadOnly = Array.AsReadOnly( boneTransforms );
             CurrentPosition = TimeSpan.Zero;
         }
@@ -47,14 +43,6 @@ namespace AvatarAnimationCore
         #endregion
 
         #region IAvatarAnimation
-
-        /// <summary>
-        /// Name of the animation.
-        /// </summary>
-        public string Name
-        {
-            get { return name; }
-        }
 
         /// <summary>
         /// Each bone's transform relative to its bind pose at the current position.

@@ -1,5 +1,4 @@
 // Stand-in for the SunBurn engine (not rebuilt): the object manager that submits scene entities and updates them.
-using System;
 using System.Collections.Generic;
 using BraveTo.SunBurn.Engine.Components;
 using BraveTo.SunBurn.Engine.Core;
@@ -72,14 +71,6 @@ namespace BraveTo.SunBurn.Engine.Common
         public IManagerServiceProvider OwnerSceneInterface
         {
             get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// The type the manager is looked up by.
-        /// </summary>
-        public Type ManagerType
-        {
-            get { return typeof( ObjectManager ); }
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 // Stand-in for the SunBurn engine (not rebuilt): the manager interfaces and the provider that holds managers.
-using System;
 
 namespace BraveTo.SunBurn.Engine.Core
 {
@@ -8,11 +7,6 @@ namespace BraveTo.SunBurn.Engine.Core
     /// </summary>
     public interface IManagerService
     {
-        /// <summary>
-        /// The type the manager is looked up by.
-        /// </summary>
-        Type ManagerType { get; }
-
         /// <summary>
         /// Managers are processed from the lowest order to the highest.
         /// </summary>

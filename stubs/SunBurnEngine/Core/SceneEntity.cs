@@ -72,14 +72,13 @@ namespace BraveTo.SunBurn.Engine.Core
         private string _Name;
         private Matrix _World = Matrix.Identity;
         private UpdateType _UpdateType = UpdateType.None;
-        private bool _Visible;
 
         #endregion
 
         #region Constructors
 
         /// <summary>
-        /// Creates an unnamed, visible entity.
+        /// Creates an unnamed entity.
         /// </summary>
         public SceneEntity()
             : this( null, true )
@@ -92,7 +91,6 @@ namespace BraveTo.SunBurn.Engine.Core
         public SceneEntity( string name, bool visible )
         {
             _Name = name;
-            _Visible = visible;
         }
 
         #endregion
@@ -124,15 +122,6 @@ namespace BraveTo.SunBurn.Engine.Core
         {
             get { return _UpdateType; }
             set { _UpdateType = value; }
-        }
-
-        /// <summary>
-        /// Whether the entity is shown.
-        /// </summary>
-        public bool Visible
-        {
-            get { return _Visible; }
-            set { _Visible = value; }
         }
 
         #endregion

@@ -33,24 +33,6 @@ namespace BraveTo.SunBurn.Engine.Core
     /// </summary>
     public interface ISystemPreferences
     {
-        /// <summary>Effect detail.</summary>
-        DetailPreference EffectDetail { get; }
-
-        /// <summary>Lighting detail.</summary>
-        DetailPreference LightingDetail { get; }
-
-        /// <summary>Shadow detail.</summary>
-        DetailPreference ShadowDetail { get; }
-
-        /// <summary>Shadow quality, 0 to 1.</summary>
-        float ShadowQuality { get; }
-
-        /// <summary>Post-processing detail.</summary>
-        DetailPreference PostProcessingDetail { get; }
-
-        /// <summary>Texture sampling.</summary>
-        SamplingPreference TextureSampling { get; }
-
         /// <summary>Highest anisotropy used.</summary>
         int MaxAnisotropy { get; }
     }

@@ -20,11 +20,6 @@ namespace BraveTo.SunBurn.Engine.Editor
         /// Called with a new scene interface, so the plug-in adds its managers and objects.
         /// </summary>
         void Initialize( IManagerServiceProvider sceneInterface );
-
-        /// <summary>
-        /// Called when the host lets go of the plug-in.
-        /// </summary>
-        void Unload();
     }
 
     /// <summary>
@@ -59,14 +54,6 @@ namespace BraveTo.SunBurn.Engine.Editor
         public SunBurnEditorClient( SceneInterface sceneInterface )
         {
             _SceneInterface = sceneInterface;
-        }
-
-        /// <summary>
-        /// The scene interface the editor works on.
-        /// </summary>
-        public SceneInterface SceneInterface
-        {
-            get { return _SceneInterface; }
         }
 
         /// <summary>

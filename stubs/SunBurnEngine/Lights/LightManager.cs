@@ -1,5 +1,4 @@
 // Stand-in for the SunBurn engine (not rebuilt): scene lights and the light manager's composite lighting.
-using System;
 using System.Collections.Generic;
 using BraveTo.SunBurn.Engine.Core;
 using BraveTo.SunBurn.Framework.Primitives;
@@ -145,14 +144,6 @@ namespace BraveTo.SunBurn.Engine.Lights
         public IManagerServiceProvider OwnerSceneInterface
         {
             get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// The type the manager is looked up by.
-        /// </summary>
-        public Type ManagerType
-        {
-            get { return typeof( LightManager ); }
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 // Stand-in for the SunBurn engine (not rebuilt): post-processors that render the frame into their own target
 // and the manager that runs them around each frame.
-using System;
 using System.Collections.Generic;
 using BraveTo.SunBurn.Engine.Components;
 using BraveTo.SunBurn.Engine.Core;
@@ -138,14 +137,6 @@ namespace BraveTo.SunBurn.Engine.Rendering
         public IManagerServiceProvider OwnerSceneInterface
         {
             get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// The type the manager is looked up by.
-        /// </summary>
-        public Type ManagerType
-        {
-            get { return typeof( PostProcessManager ); }
         }
 
         /// <summary>

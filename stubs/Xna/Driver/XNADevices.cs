@@ -44,7 +44,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
         {
             byte[] data = new byte[count];
             Array.Copy( buffer, offset, data, 0, count );
-            return new XNASoundEffect( data, sampleRate, bitsPerSample, channels, loopStart, loopLength );
+            return new XNASoundEffect( data, sampleRate, bitsPerSample, channels );
         }
 
         public override void Dispose()
@@ -62,22 +62,18 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
     /// </summary>
     public class XNASoundEffect : SoundEffect
     {
-        public XNASoundEffect( byte[] data, int sampleRate, int bitsPerSample, AudioChannels channels, int loopStart, int loopLength )
+        public XNASoundEffect( byte[] data, int sampleRate, int bitsPerSample, AudioChannels channels )
         {
             Data = data;
             SampleRate = sampleRate;
             BitsPerSample = bitsPerSample;
             Channels = channels;
-            LoopStart = loopStart;
-            LoopLength = loopLength;
         }
 
         public byte[] Data { get; private set; }
         public int SampleRate { get; private set; }
         public int BitsPerSample { get; private set; }
         public AudioChannels Channels { get; private set; }
-        public int LoopStart { get; private set; }
-        public int LoopLength { get; private set; }
 
         /// <summary>
         /// Length of the sound: its samples over the sample rate.
@@ -93,7 +89,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
 
         public override SoundEffectSource CreateSource( bool is3dSource )
         {
-            return new XNASoundEffectSource( this, is3dSource );
+            return new XNASoundEffectSource( this );
         }
 
         public override void Dispose()
@@ -112,21 +108,13 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
         private readonly global::System.Diagnostics.Stopwatch _Played = new global::System.Diagnostics.Stopwatch();
         private SoundState _State = SoundState.Stopped;
 
-        public XNASoundEffectSource( XNASoundEffect soundEffect, bool is3dSource )
+        public XNASoundEffectSource( XNASoundEffect soundEffect )
         {
             SoundEffect = soundEffect;
-            Is3dSource = is3dSource;
             Volume = 1.0f;
         }
 
         public XNASoundEffect SoundEffect { get; private set; }
-        public bool Is3dSource { get; private set; }
-
-        /// <summary>
-        /// The listener and emitter of the last 3D Apply.
-        /// </summary>
-        public AudioListener Listener { get; private set; }
-        public AudioEmitter Emitter { get; private set; }
 
         public override bool Looped { get; set; }
         public override float Volume { get; set; }
@@ -143,8 +131,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
 
         public override void Apply( AudioListener listener, AudioEmitter emitter )
         {
-            Listener = listener;
-            Emitter = emitter;
         }
 
         public override void Apply()
@@ -268,37 +254,10 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
     #region Storage
 
     /// <summary>
-    /// The storage device: files in a folder, the XNA_STORAGE environment variable or else "Storage"
-    /// in the current folder.
+    /// The storage device; the game's saves go through Microsoft.Xna.Framework.Storage.
     /// </summary>
     public class XNAStorageDevice : StorageDevice
     {
-        public XNAStorageDevice()
-        {
-            RootFolder = Environment.GetEnvironmentVariable( "XNA_STORAGE" ) ?? "Storage";
-        }
-
-        /// <summary>
-        /// The folder holding the files.
-        /// </summary>
-        public string RootFolder { get; private set; }
-
-        /// <summary>
-        /// Opens a file of the folder (created with its folders as needed).
-        /// </summary>
-        public Stream OpenFile( string name, FileOpenMode openMode, FileAccessMode accessMode )
-        {
-            string path = global::System.IO.Path.Combine( RootFolder, name.Replace( '\\', '/' ) );
-            if ( openMode != FileOpenMode.Open )
-                Directory.CreateDirectory( global::System.IO.Path.GetDirectoryName( global::System.IO.Path.GetFullPath( path ) ) );
-
-            FileMode mode = openMode == FileOpenMode.Create ? FileMode.Create
-                          : openMode == FileOpenMode.CreateIfNew ? FileMode.CreateNew
-                          : openMode == FileOpenMode.OpenOrCreate ? FileMode.OpenOrCreate
-                          : FileMode.Open;
-            return new FileStream( path, mode, ( FileAccess )accessMode );
-        }
-
         public override void Dispose()
         {
         }

@@ -96,11 +96,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
         /// </summary>
         public int FrameCount { get; private set; }
 
-        /// <summary>
-        /// The program being run, if any.
-        /// </summary>
-        public Program Program { get; private set; }
-
         public override void Exit()
         {
             _Exiting = true;
@@ -114,7 +109,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
 
             using ( T program = new T() )
             {
-                Program = program;
                 PresentationParameters parameters = new PresentationParameters();
                 program.OnPreparePresentationParameters( parameters );
                 platform.SetTargetWindow( this, parameters );
@@ -150,7 +144,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna
                 }
 
                 platform.SystemDevice.MainThreadWorkDispatcher.CompleteAllEvents();
-                Program = null;
             }
         }
     }

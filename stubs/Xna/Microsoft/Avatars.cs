@@ -40,9 +40,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public enum AvatarRendererState
     {
-        Loading,
-        Ready,
-        Unavailable
+        Ready
     }
 
     /// <summary>
@@ -107,12 +105,8 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// <summary>How many times the avatar was drawn.</summary>
         public int DrawCount { get; private set; }
 
-        /// <summary>The animation of the last draw.</summary>
-        public IAvatarAnimation LastAnimation { get; private set; }
-
         public void Draw( IAvatarAnimation animation )
         {
-            LastAnimation = animation;
             DrawCount++;
         }
     }

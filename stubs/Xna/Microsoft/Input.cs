@@ -101,11 +101,6 @@ namespace Microsoft.Xna.Framework.Input
             return ( _Buttons & button ) == button;
         }
 
-        public bool IsButtonUp( Buttons button )
-        {
-            return !IsButtonDown( button );
-        }
-
         private Vector2 Direction( Buttons left, Buttons right, Buttons down, Buttons up )
         {
             float x = ( IsButtonDown( right ) ? 1f : 0f ) - ( IsButtonDown( left ) ? 1f : 0f );
@@ -124,16 +119,8 @@ namespace Microsoft.Xna.Framework.Input
             _Buttons = buttons;
         }
 
-        public ButtonState A { get { return Get( Buttons.A ); } }
-        public ButtonState B { get { return Get( Buttons.B ); } }
-        public ButtonState X { get { return Get( Buttons.X ); } }
-        public ButtonState Y { get { return Get( Buttons.Y ); } }
-        public ButtonState Start { get { return Get( Buttons.Start ); } }
-        public ButtonState Back { get { return Get( Buttons.Back ); } }
         public ButtonState LeftShoulder { get { return Get( Buttons.LeftShoulder ); } }
         public ButtonState RightShoulder { get { return Get( Buttons.RightShoulder ); } }
-        public ButtonState LeftStick { get { return Get( Buttons.LeftStick ); } }
-        public ButtonState RightStick { get { return Get( Buttons.RightStick ); } }
 
         private ButtonState Get( Buttons button )
         {
@@ -151,9 +138,6 @@ namespace Microsoft.Xna.Framework.Input
         }
 
         public ButtonState Up { get { return Get( Buttons.DPadUp ); } }
-        public ButtonState Down { get { return Get( Buttons.DPadDown ); } }
-        public ButtonState Left { get { return Get( Buttons.DPadLeft ); } }
-        public ButtonState Right { get { return Get( Buttons.DPadRight ); } }
 
         private ButtonState Get( Buttons button )
         {

@@ -62,11 +62,6 @@ namespace Microsoft.Xna.Framework
                 a.M41 * b.M13 + a.M42 * b.M23 + a.M43 * b.M33 + a.M44 * b.M43,
                 a.M41 * b.M14 + a.M42 * b.M24 + a.M43 * b.M34 + a.M44 * b.M44 );
         }
-
-        public static Matrix operator *( Matrix a, Matrix b )
-        {
-            return Multiply( a, b );
-        }
     }
 
     #endregion

@@ -63,8 +63,6 @@ namespace Microsoft.Xna.Framework.Storage
             Directory.CreateDirectory( folder );
         }
 
-        public bool IsDisposed { get; private set; }
-
         public bool FileExists( string file )
         {
             return File.Exists( Path.Combine( _Folder, file ) );
@@ -87,7 +85,6 @@ namespace Microsoft.Xna.Framework.Storage
 
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 

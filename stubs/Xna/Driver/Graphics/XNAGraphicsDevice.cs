@@ -30,7 +30,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         private readonly GraphicsProfile _GraphicsProfile;
         private PresentationParameters _PresentationParameters = new PresentationParameters();
-        private TextureLevels _BackBuffer;
         private readonly SamplerState[] _SamplerStates = new SamplerState[SlotCount];
         private readonly Texture[] _Textures = new Texture[SlotCount];
 
@@ -135,30 +134,10 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         public XNAEffectProgram CurrentEffectProgram { get; set; }
 
         /// <summary>
-        /// The index buffer, vertex buffer and vertex offset set by SetBuffers.
+        /// The index buffer and vertex buffer set by SetBuffers.
         /// </summary>
         public IndexBuffer IndexBuffer { get; private set; }
         public VertexBuffer VertexBuffer { get; private set; }
-        public int VertexOffset { get; private set; }
-
-        /// <summary>
-        /// Reads the back buffer (Color texels) as cleared last.
-        /// </summary>
-        public void GetBackBufferData<T>( T[] data ) where T : struct
-        {
-            BackBuffer.Read( 0, 0, data, 0, data.Length );
-        }
-
-        private TextureLevels BackBuffer
-        {
-            get
-            {
-                if ( _BackBuffer == null )
-                    _BackBuffer = new TextureLevels( SurfaceFormat.Color, _PresentationParameters.BackBufferWidth,
-                                                     _PresentationParameters.BackBufferHeight, 1, 1, 1 );
-                return _BackBuffer;
-            }
-        }
 
         #endregion
 
@@ -175,7 +154,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             _PresentationParameters = presentationParameters == null
                 ? new PresentationParameters()
                 : new PresentationParameters( presentationParameters );
-            _BackBuffer = null;
             ResetToBackBufferSize();
 
             BlendState = BlendState.Opaque;
@@ -194,13 +172,13 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             IPresentationParameters parameters = AlternateDrawingSurface != null
                 ? AlternateDrawingSurface.PresentationParameters
                 : _PresentationParameters;
-            Viewport = new Viewport( 0, 0, parameters.BackBufferWidth, parameters.BackBufferHeight );
+            Viewport = new Viewport( parameters.BackBufferWidth, parameters.BackBufferHeight );
             ScissorRectangle = new Rectangle( 0, 0, parameters.BackBufferWidth, parameters.BackBufferHeight );
         }
 
         public override AlternateDrawingSurface CreateAlternateDrawingSurface( object window )
         {
-            return new XNAAlternateDrawingSurface( window, new PresentationParameters( _PresentationParameters ) );
+            return new XNAAlternateDrawingSurface( new PresentationParameters( _PresentationParameters ) );
         }
 
         public override void SetAlternateDrawingSurface( AlternateDrawingSurface surface )
@@ -211,7 +189,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         public override void ResetBackBuffer()
         {
-            BackBuffer.Fill( 0, new Vector4( 0, 0, 0, 0 ) );
         }
 
         /// <summary>
@@ -281,7 +258,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
                                                              DepthFormat preferredDepthFormat, int preferredMultiSampleCount )
         {
             RenderTarget2D target = new XNARenderTarget2D( width, height, mipMap, preferredFormat, preferredDepthFormat,
-                                                           preferredMultiSampleCount < 0 ? 4 : preferredMultiSampleCount, null );
+                                                           preferredMultiSampleCount < 0 ? 4 : preferredMultiSampleCount );
             _GraphicsProfile.VerifySupport( target );
             return target;
         }
@@ -290,7 +267,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
                                                              RenderTarget2D depthBufferSharedTarget, int preferredMultiSampleCount )
         {
             RenderTarget2D target = new XNARenderTarget2D( width, height, mipMap, preferredFormat, depthBufferSharedTarget.DepthStencilFormat,
-                                                           preferredMultiSampleCount < 0 ? 4 : preferredMultiSampleCount, depthBufferSharedTarget );
+                                                           preferredMultiSampleCount < 0 ? 4 : preferredMultiSampleCount );
             _GraphicsProfile.VerifySupport( target );
             return target;
         }
@@ -333,13 +310,13 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             if ( first is RenderTarget2D )
             {
                 RenderTarget2D target = ( RenderTarget2D )first;
-                Viewport = new Viewport( 0, 0, target.Width, target.Height );
+                Viewport = new Viewport( target.Width, target.Height );
                 ScissorRectangle = new Rectangle( 0, 0, target.Width, target.Height );
             }
             else if ( first is RenderTargetCube )
             {
                 int size = ( ( RenderTargetCube )first ).Size;
-                Viewport = new Viewport( 0, 0, size, size );
+                Viewport = new Viewport( size, size );
                 ScissorRectangle = new Rectangle( 0, 0, size, size );
             }
             else
@@ -376,7 +353,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         {
             IndexBuffer = indexBuffer;
             VertexBuffer = vertexBuffer;
-            VertexOffset = vertexOffset;
         }
 
         #endregion
@@ -385,25 +361,20 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         /// <summary>
         /// With ClearOptions.Target, fills every bound render target (the face bound, for cubes) with the
-        /// color, or the back buffer when none is bound. Depth and stencil are not kept.
+        /// color. Depth and stencil are not kept.
         /// </summary>
         public override void Clear( ClearOptions options, Vector4 color, float depth, int stencil )
         {
             if ( ( options & ClearOptions.Target ) == 0 )
                 return;
 
-            bool any = false;
             foreach ( RenderTargetBinding binding in CurrentRenderTargetBindings )
             {
                 IXNATexture target = binding.RenderTarget as IXNATexture;
                 if ( target == null )
                     break;
                 target.Levels.Fill( binding.RenderTarget is TextureCube ? ( int )binding.CubeMapFace : 0, color );
-                any = true;
             }
-
-            if ( !any )
-                BackBuffer.Fill( 0, color );
         }
 
         public override void DrawIndexedPrimitives( PrimitiveType primitiveType, int minVertexIndex, int numVertices, int startIndex, int primitiveCount )
@@ -445,7 +416,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             ResetTextures();
             SetBuffers( null, null, 0 );
             CurrentEffectProgram = null;
-            _BackBuffer = null;
         }
     }
 

@@ -116,16 +116,10 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     {
         private readonly IPresentationParameters _PresentationParameters;
 
-        public XNAAlternateDrawingSurface( object window, IPresentationParameters presentationParameters )
+        public XNAAlternateDrawingSurface( IPresentationParameters presentationParameters )
         {
-            Window = window;
             _PresentationParameters = presentationParameters;
         }
-
-        /// <summary>
-        /// The window drawn into.
-        /// </summary>
-        public object Window { get; private set; }
 
         public override IPresentationParameters PresentationParameters
         {
@@ -134,7 +128,6 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         public override void Dispose()
         {
-            Window = null;
         }
     }
 

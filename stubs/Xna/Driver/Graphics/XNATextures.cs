@@ -232,7 +232,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         private readonly TextureLevels _Levels;
 
         public XNARenderTarget2D( int width, int height, bool mipMap, SurfaceFormat format, DepthFormat depthFormat,
-                                  int multiSampleCount, RenderTarget2D depthBufferSharedTarget )
+                                  int multiSampleCount )
         {
             _Width = width;
             _Height = height;
@@ -240,14 +240,8 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             _Format = format;
             _DepthFormat = depthFormat;
             _MultiSampleCount = multiSampleCount;
-            DepthBufferSharedTarget = depthBufferSharedTarget;
             _Levels = new TextureLevels( format, width, height, 1, _LevelCount, 1 );
         }
-
-        /// <summary>
-        /// The render target whose depth buffer this one uses, if any.
-        /// </summary>
-        public RenderTarget2D DepthBufferSharedTarget { get; private set; }
 
         public TextureLevels Levels { get { return _Levels; } }
         public override int Width { get { return _Width; } }

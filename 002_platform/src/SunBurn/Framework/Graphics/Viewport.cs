@@ -6,16 +6,6 @@ namespace BraveTo.SunBurn.Framework.Graphics
     public struct Viewport
     {
         /// <summary>
-        /// Left edge of the viewport.
-        /// </summary>
-        public int X;
-
-        /// <summary>
-        /// Top edge of the viewport.
-        /// </summary>
-        public int Y;
-
-        /// <summary>
         /// Width of the viewport.
         /// </summary>
         public int Width;
@@ -26,12 +16,10 @@ namespace BraveTo.SunBurn.Framework.Graphics
         public int Height;
 
         /// <summary>
-        /// Creates a new Viewport from its position and size.
+        /// Creates a new Viewport of the given size.
         /// </summary>
-        public Viewport( int x, int y, int width, int height )
+        public Viewport( int width, int height )
         {
-            X = x;
-            Y = y;
             Width = width;
             Height = height;
         }
