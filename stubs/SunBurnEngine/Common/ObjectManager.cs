@@ -9,13 +9,11 @@ namespace BraveTo.SunBurn.Engine.Common
     /// <summary>
     /// Holds the scene's entities and updates those whose update type asks for it.
     /// </summary>
-    public class ObjectManager : IUpdatableManager
+    public class ObjectManager : BaseManager, IUpdatableManager
     {
         #region Fields
 
-        private readonly SceneInterface _SceneInterface;
         private readonly List<ISceneEntity> _Entities = new List<ISceneEntity>();
-        private int _ManagerProcessOrder;
 
         #endregion
 
@@ -23,8 +21,8 @@ namespace BraveTo.SunBurn.Engine.Common
         /// Creates the object manager of a scene interface.
         /// </summary>
         public ObjectManager( SceneInterface sceneInterface )
+            : base( sceneInterface )
         {
-            _SceneInterface = sceneInterface;
         }
 
         #region Entities
@@ -66,44 +64,12 @@ namespace BraveTo.SunBurn.Engine.Common
         #region IManager
 
         /// <summary>
-        /// The scene interface that owns this manager.
-        /// </summary>
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// Managers are processed from the lowest order to the highest.
-        /// </summary>
-        public int ManagerProcessOrder
-        {
-            get { return _ManagerProcessOrder; }
-            set { _ManagerProcessOrder = value; }
-        }
-
-        /// <summary>
-        /// Nothing to apply.
-        /// </summary>
-        public void ApplyPreferences( ISystemPreferences preferences )
-        {
-        }
-
-        /// <summary>
         /// Removes every entity.
         /// </summary>
-        public void Clear()
+        public override void Clear()
         {
             foreach ( ISceneEntity entity in _Entities.ToArray() )
                 Remove( entity );
-        }
-
-        /// <summary>
-        /// Removes every entity.
-        /// </summary>
-        public void Unload()
-        {
-            Clear();
         }
 
         #endregion

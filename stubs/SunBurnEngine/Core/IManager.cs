@@ -55,4 +55,53 @@ namespace BraveTo.SunBurn.Engine.Core
         /// </summary>
         T GetManager<T>( bool required ) where T : class;
     }
+
+    /// <summary>
+    /// What the scene interface's own managers share: their owner, their order, and unloading by clearing.
+    /// </summary>
+    public abstract class BaseManager : IManager
+    {
+        private readonly SceneInterface _SceneInterface;
+
+        /// <summary>
+        /// Creates a manager of a scene interface.
+        /// </summary>
+        protected BaseManager( SceneInterface sceneInterface )
+        {
+            _SceneInterface = sceneInterface;
+        }
+
+        /// <summary>
+        /// The scene interface that owns this manager.
+        /// </summary>
+        public IManagerServiceProvider OwnerSceneInterface
+        {
+            get { return _SceneInterface; }
+        }
+
+        /// <summary>
+        /// Managers are processed from the lowest order to the highest.
+        /// </summary>
+        public int ManagerProcessOrder { get; set; }
+
+        /// <summary>
+        /// Nothing to apply.
+        /// </summary>
+        public virtual void ApplyPreferences( ISystemPreferences preferences )
+        {
+        }
+
+        /// <summary>
+        /// Removes everything the manager holds.
+        /// </summary>
+        public abstract void Clear();
+
+        /// <summary>
+        /// Removes everything the manager holds.
+        /// </summary>
+        public void Unload()
+        {
+            Clear();
+        }
+    }
 }

@@ -67,14 +67,12 @@ namespace BraveTo.SunBurn.Engine.Lights
     /// <summary>
     /// Holds the scene's lights and gathers them for the objects being drawn.
     /// </summary>
-    public class LightManager : IManager
+    public class LightManager : BaseManager
     {
         #region Fields
 
-        private readonly SceneInterface _SceneInterface;
         private readonly List<AmbientLight> _AmbientLights = new List<AmbientLight>();
         private readonly List<DirectionalLight> _DirectionalLights = new List<DirectionalLight>();
-        private int _ManagerProcessOrder;
 
         #endregion
 
@@ -82,8 +80,8 @@ namespace BraveTo.SunBurn.Engine.Lights
         /// Creates the light manager of a scene interface.
         /// </summary>
         public LightManager( SceneInterface sceneInterface )
+            : base( sceneInterface )
         {
-            _SceneInterface = sceneInterface;
         }
 
         #region Lights
@@ -139,44 +137,12 @@ namespace BraveTo.SunBurn.Engine.Lights
         #region IManager
 
         /// <summary>
-        /// The scene interface that owns this manager.
-        /// </summary>
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// Managers are processed from the lowest order to the highest.
-        /// </summary>
-        public int ManagerProcessOrder
-        {
-            get { return _ManagerProcessOrder; }
-            set { _ManagerProcessOrder = value; }
-        }
-
-        /// <summary>
-        /// Nothing to apply.
-        /// </summary>
-        public void ApplyPreferences( ISystemPreferences preferences )
-        {
-        }
-
-        /// <summary>
         /// Removes every light.
         /// </summary>
-        public void Clear()
+        public override void Clear()
         {
             _AmbientLights.Clear();
             _DirectionalLights.Clear();
-        }
-
-        /// <summary>
-        /// Removes every light.
-        /// </summary>
-        public void Unload()
-        {
-            Clear();
         }
 
         #endregion

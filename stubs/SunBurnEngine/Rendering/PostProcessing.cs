@@ -85,13 +85,11 @@ namespace BraveTo.SunBurn.Engine.Rendering
     /// <summary>
     /// Runs the scene's post-processors: the first added processes the rendered frame first.
     /// </summary>
-    public class PostProcessManager : IRenderableManager
+    public class PostProcessManager : BaseManager, IRenderableManager
     {
         #region Fields
 
-        private readonly SceneInterface _SceneInterface;
         private readonly List<BaseRenderTargetPostProcessor> _Processors = new List<BaseRenderTargetPostProcessor>();
-        private int _ManagerProcessOrder;
 
         #endregion
 
@@ -99,8 +97,8 @@ namespace BraveTo.SunBurn.Engine.Rendering
         /// Creates the post-process manager of a scene interface.
         /// </summary>
         public PostProcessManager( SceneInterface sceneInterface )
+            : base( sceneInterface )
         {
-            _SceneInterface = sceneInterface;
         }
 
         /// <summary>
@@ -132,26 +130,9 @@ namespace BraveTo.SunBurn.Engine.Rendering
         }
 
         /// <summary>
-        /// The scene interface that owns this manager.
-        /// </summary>
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _SceneInterface; }
-        }
-
-        /// <summary>
-        /// Managers are processed from the lowest order to the highest.
-        /// </summary>
-        public int ManagerProcessOrder
-        {
-            get { return _ManagerProcessOrder; }
-            set { _ManagerProcessOrder = value; }
-        }
-
-        /// <summary>
         /// Hands the preferences to every processor.
         /// </summary>
-        public void ApplyPreferences( ISystemPreferences preferences )
+        public override void ApplyPreferences( ISystemPreferences preferences )
         {
             foreach ( BaseRenderTargetPostProcessor processor in _Processors )
                 processor.ApplyPreferences( preferences );
@@ -160,17 +141,9 @@ namespace BraveTo.SunBurn.Engine.Rendering
         /// <summary>
         /// Removes every processor.
         /// </summary>
-        public void Clear()
+        public override void Clear()
         {
             _Processors.Clear();
-        }
-
-        /// <summary>
-        /// Removes every processor.
-        /// </summary>
-        public void Unload()
-        {
-            Clear();
         }
 
         #endregion
