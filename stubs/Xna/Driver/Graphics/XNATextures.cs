@@ -19,8 +19,14 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         private readonly int[] _Sizes;
         private readonly SurfaceFormat _Format;
 
-        public TextureLevels( SurfaceFormat format, int width, int height, int depth, int levelCount, int faces )
+        /// <summary>
+        /// A full mip chain down to one texel when mip-mapped, else one level.
+        /// </summary>
+        public TextureLevels( SurfaceFormat format, int width, int height, int depth, bool mipMap, int faces )
         {
+            int levelCount = 1;
+            for ( int size = Math.Max( width, Math.Max( height, depth ) ); mipMap && size > 1; size >>= 1 )
+                levelCount++;
             _Format = format;
             _Sizes = new int[levelCount];
             _Data = new byte[faces, levelCount][];
@@ -35,19 +41,8 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             }
         }
 
-        /// <summary>
-        /// Number of mip levels for a size: a full chain down to 1 when mip-mapped, else one.
-        /// </summary>
-        public static int CountLevels( bool mipMap, int size )
-        {
-            int count = 1;
-            while ( mipMap && size > 1 )
-            {
-                size >>= 1;
-                count++;
-            }
-            return count;
-        }
+        public SurfaceFormat Format { get { return _Format; } }
+        public int LevelCount { get { return _Sizes.Length; } }
 
         /// <summary>
         /// The bytes of one face and level.
@@ -165,9 +160,8 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     /// </summary>
     public class XNATexture2D : Texture2D, IXNATexture
     {
-        private readonly int _Width, _Height, _LevelCount;
+        private readonly int _Width, _Height;
         private readonly bool _GammaCorrect, _Dynamic;
-        private readonly SurfaceFormat _Format;
         private readonly TextureLevels _Levels;
         private bool _DataSet;
 
@@ -175,19 +169,17 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         {
             _Width = width;
             _Height = height;
-            _LevelCount = TextureLevels.CountLevels( mipMap, Math.Max( width, height ) );
             _GammaCorrect = gammaCorrect;
-            _Format = format;
             _Dynamic = dynamic;
-            _Levels = new TextureLevels( format, width, height, 1, _LevelCount, 1 );
+            _Levels = new TextureLevels( format, width, height, 1, mipMap, 1 );
         }
 
         public TextureLevels Levels { get { return _Levels; } }
         public override int Width { get { return _Width; } }
         public override int Height { get { return _Height; } }
         public override bool Dynamic { get { return _Dynamic; } }
-        public override SurfaceFormat Format { get { return _Format; } }
-        public override int LevelCount { get { return _LevelCount; } }
+        public override SurfaceFormat Format { get { return _Levels.Format; } }
+        public override int LevelCount { get { return _Levels.LevelCount; } }
         public override bool GammaCorrect { get { return _GammaCorrect; } }
 
         public override void RemoveGammaCorrection()
@@ -210,7 +202,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         public override void SetData<T>( int level, T[] data, int startIndex, int elementCount )
         {
-            TextureExceptionHelper.VerifyCanSetDataWithMip( _Dynamic, _LevelCount, level, !_DataSet );
+            TextureExceptionHelper.VerifyCanSetDataWithMip( _Dynamic, _Levels.LevelCount, level, !_DataSet );
             _Levels.Write( 0, level, data, startIndex, elementCount );
             _DataSet = true;
         }
@@ -226,8 +218,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     /// </summary>
     public class XNARenderTarget2D : RenderTarget2D, IXNATexture
     {
-        private readonly int _Width, _Height, _LevelCount, _MultiSampleCount;
-        private readonly SurfaceFormat _Format;
+        private readonly int _Width, _Height, _MultiSampleCount;
         private readonly DepthFormat _DepthFormat;
         private readonly TextureLevels _Levels;
 
@@ -236,19 +227,17 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         {
             _Width = width;
             _Height = height;
-            _LevelCount = TextureLevels.CountLevels( mipMap, Math.Max( width, height ) );
-            _Format = format;
             _DepthFormat = depthFormat;
             _MultiSampleCount = multiSampleCount;
-            _Levels = new TextureLevels( format, width, height, 1, _LevelCount, 1 );
+            _Levels = new TextureLevels( format, width, height, 1, mipMap, 1 );
         }
 
         public TextureLevels Levels { get { return _Levels; } }
         public override int Width { get { return _Width; } }
         public override int Height { get { return _Height; } }
         public override bool Dynamic { get { return false; } }
-        public override SurfaceFormat Format { get { return _Format; } }
-        public override int LevelCount { get { return _LevelCount; } }
+        public override SurfaceFormat Format { get { return _Levels.Format; } }
+        public override int LevelCount { get { return _Levels.LevelCount; } }
         public override bool GammaCorrect { get { return false; } }
         public override DepthFormat DepthStencilFormat { get { return _DepthFormat; } }
         public override int MultiSampleCount { get { return _MultiSampleCount; } }
@@ -276,27 +265,24 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     /// </summary>
     public class XNATextureCube : TextureCube, IXNATexture
     {
-        private readonly int _Size, _LevelCount;
+        private readonly int _Size;
         private readonly bool _GammaCorrect, _Dynamic;
-        private readonly SurfaceFormat _Format;
         private readonly TextureLevels _Levels;
         private bool _DataSet;
 
         public XNATextureCube( int size, bool mipMap, bool gammaCorrect, SurfaceFormat format, bool dynamic )
         {
             _Size = size;
-            _LevelCount = TextureLevels.CountLevels( mipMap, size );
             _GammaCorrect = gammaCorrect;
-            _Format = format;
             _Dynamic = dynamic;
-            _Levels = new TextureLevels( format, size, size, 1, _LevelCount, 6 );
+            _Levels = new TextureLevels( format, size, size, 1, mipMap, 6 );
         }
 
         public TextureLevels Levels { get { return _Levels; } }
         public override int Size { get { return _Size; } }
         public override bool Dynamic { get { return _Dynamic; } }
-        public override SurfaceFormat Format { get { return _Format; } }
-        public override int LevelCount { get { return _LevelCount; } }
+        public override SurfaceFormat Format { get { return _Levels.Format; } }
+        public override int LevelCount { get { return _Levels.LevelCount; } }
         public override bool GammaCorrect { get { return _GammaCorrect; } }
 
         public override void RemoveGammaCorrection()
@@ -340,25 +326,22 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     /// </summary>
     public class XNARenderTargetCube : RenderTargetCube, IXNATexture
     {
-        private readonly int _Size, _LevelCount;
-        private readonly SurfaceFormat _Format;
+        private readonly int _Size;
         private readonly DepthFormat _DepthFormat;
         private readonly TextureLevels _Levels;
 
         public XNARenderTargetCube( int size, bool mipMap, SurfaceFormat format, DepthFormat depthFormat )
         {
             _Size = size;
-            _LevelCount = TextureLevels.CountLevels( mipMap, size );
-            _Format = format;
             _DepthFormat = depthFormat;
-            _Levels = new TextureLevels( format, size, size, 1, _LevelCount, 6 );
+            _Levels = new TextureLevels( format, size, size, 1, mipMap, 6 );
         }
 
         public TextureLevels Levels { get { return _Levels; } }
         public override int Size { get { return _Size; } }
         public override bool Dynamic { get { return false; } }
-        public override SurfaceFormat Format { get { return _Format; } }
-        public override int LevelCount { get { return _LevelCount; } }
+        public override SurfaceFormat Format { get { return _Levels.Format; } }
+        public override int LevelCount { get { return _Levels.LevelCount; } }
         public override bool GammaCorrect { get { return false; } }
         public override DepthFormat DepthStencilFormat { get { return _DepthFormat; } }
         public override int MultiSampleCount { get { return 0; } }
@@ -382,9 +365,8 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
     /// </summary>
     public class XNATexture3D : Texture3D, IXNATexture
     {
-        private readonly int _Width, _Height, _Depth, _LevelCount;
+        private readonly int _Width, _Height, _Depth;
         private readonly bool _GammaCorrect, _Dynamic;
-        private readonly SurfaceFormat _Format;
         private readonly TextureLevels _Levels;
         private bool _DataSet;
 
@@ -393,11 +375,9 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
             _Width = width;
             _Height = height;
             _Depth = depth;
-            _LevelCount = TextureLevels.CountLevels( mipMap, Math.Max( width, Math.Max( height, depth ) ) );
             _GammaCorrect = gammaCorrect;
-            _Format = format;
             _Dynamic = dynamic;
-            _Levels = new TextureLevels( format, width, height, depth, _LevelCount, 1 );
+            _Levels = new TextureLevels( format, width, height, depth, mipMap, 1 );
         }
 
         public TextureLevels Levels { get { return _Levels; } }
@@ -405,8 +385,8 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
         public override int Height { get { return _Height; } }
         public override int Depth { get { return _Depth; } }
         public override bool Dynamic { get { return _Dynamic; } }
-        public override SurfaceFormat Format { get { return _Format; } }
-        public override int LevelCount { get { return _LevelCount; } }
+        public override SurfaceFormat Format { get { return _Levels.Format; } }
+        public override int LevelCount { get { return _Levels.LevelCount; } }
         public override bool GammaCorrect { get { return _GammaCorrect; } }
 
         public override void RemoveGammaCorrection()
