@@ -265,8 +265,10 @@ namespace Framework.Tests
                     { "A", Xnb( Reader + "StringReader", w => w.Write( "old" ) ) },
                     { "B", Xnb( Reader + "StringReader", w => w.Write( "kept" ) ) },
                     { "Texture", texture },
+                    { "Val/V", Xnb( Reader + "Vector3Reader", w => { w.Write( 1f ); w.Write( 2f ); w.Write( 3f ); } ) },
                 } );
                 Assert.Equal( "old", db.Load<string>( "A" ) );
+                Assert.Equal( new Vector3( 1, 2, 3 ), db.Load<Vector3>( "Val/V" ) );
                 string b = db.Load<string>( "B" );
                 Texture2D first = db.Load<Texture2D>( "Texture" );
 
@@ -275,9 +277,11 @@ namespace Framework.Tests
                     { "A", Xnb( Reader + "StringReader", w => w.Write( "new" ) ) },
                     { "B", Xnb( Reader + "StringReader", w => w.Write( "kept" ) ) },
                     { "Texture", texture },
+                    { "Val/V", Xnb( Reader + "Vector3Reader", w => { w.Write( 4f ); w.Write( 5f ); w.Write( 6f ); } ) },
                 } );
                 db.Refresh();
                 Assert.Equal( "new", db.Load<string>( "A" ) );
+                Assert.Equal( new Vector3( 4, 5, 6 ), db.Load<Vector3>( "Val/V" ) );   // a value-type asset is boxed once for both names
                 Assert.Same( b, db.Load<string>( "B" ) );
                 Assert.Same( first, db.Load<Texture2D>( "Texture" ) );
 

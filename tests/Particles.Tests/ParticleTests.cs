@@ -277,6 +277,30 @@ namespace Particles.Tests
         }
 
         [Fact]
+        public void LoadedChildEmitterFindsItsSystemOnSubmitAndEmitsWhereTheParentDies()
+        {
+            // single-threaded: a fault fails the frame rather than ending the update thread
+            using ( ParticleHost host = new ParticleHost( false ) )
+            {
+                ParticleSystem child = host.Submit( "Child", 100f, ParticleHost.Emitter( TriggerMode.Burst, 0f, 2f, 10f, 16 ) );
+                ParticleEmitter parentEmitter = ParticleHost.Emitter( TriggerMode.Burst, 0f, 1f, 0.25f, 4 );
+                parentEmitter.AddModifier( new ChildEmitter( child, ParticleEvent.Die ) );
+                ParticleSystem saved = new ParticleSystem( "Parent", 100f );
+                saved.AddEmitter( parentEmitter );
+                ParticleSystem parent = ParticleSystem.LoadFromXml( saved.SaveToXml() );
+                host.Scene.ObjectManager.Submit( parent );
+                host.Frame();
+                Matrix world = Matrix.CreateTranslation( new Vector3( 1f, 2f, 3f ) );
+                parent.Emit( ref world, 0.0, new TriggerContext( 1 ) );
+                for ( int i = 0; i < 4; i++ )
+                    host.Frame();
+
+                Assert.Equal( 2, host.Frame() );
+                Assert.Equal( new Vector3( 1f, 2f, 3f ), host.DrawnVertices()[0].Position );
+            }
+        }
+
+        [Fact]
         public void UnsubmittedOrSortedSystemsAreRefused()
         {
             using ( ParticleHost host = new ParticleHost() )

@@ -198,6 +198,8 @@ namespace Enchilada.Particles
                 foreach (var emitter in emitters)
                 {
                     emitter.LoadContent();
+                    foreach (var childEmitter in emitter.Modifiers.OfType<ChildEmitter>())
+                        childEmitter.OnSubmittedToManager(particleManager);
                 }
             }
             particleManager.Submit(this);

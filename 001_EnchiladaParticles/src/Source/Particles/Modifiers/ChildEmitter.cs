@@ -17,6 +17,7 @@ namespace Enchilada.Particles.Modifiers
     {
         private ParticleSystem particleSystem;
         private ParticleEvent eventType;
+        private string particleSystemName;
         private TriggerContext[] particleTriggerContexts = new TriggerContext[10000];
 
         public ChildEmitter()
@@ -35,8 +36,21 @@ namespace Enchilada.Particles.Modifiers
             }
             this.particleSystem = particleSystem;
             this.eventType = eventType;
+            this.particleSystemName = particleSystem.Name;
 
             CreateContexts();
+        }
+
+        /// <summary>
+        /// Finds a loaded child emitter's system by name; called when the system holding it is submitted.
+        /// </summary>
+        internal void OnSubmittedToManager(ParticleSystemManager manager)
+        {
+            if (particleSystem == null)
+            {
+                particleSystem = manager.Find(particleSystemName);
+                CreateContexts();
+            }
         }
 
         private void CreateContexts()
@@ -87,10 +101,14 @@ namespace Enchilada.Particles.Modifiers
 
         public void GetObjectData(SerializationData info)
         {
+            SerializationHelper.SerializeFieldOrEnum(ref eventType, info, "EventType");
+            SerializationHelper.SerializeFieldOrEnum(ref particleSystemName, info, "ParticleSystemName");
         }
 
         public void SetObjectData(SerializationData info)
         {
+            eventType = SerializationHelper.DeserializeEnum<ParticleEvent>(info, "EventType");
+            particleSystemName = SerializationHelper.DeserializeField<string>(info, "ParticleSystemName");
         }
     }
 }

@@ -135,7 +135,7 @@ namespace BraveTo.SunBurn.Framework.Content
 
             // cache with specified name and with the file system's name...
             this.cachedResources[assetName] = (object)assetobject;
-            this.cachedResources[lowercaseassetname] = (object)assetobject;
+            this.cachedResources[lowercaseassetname] = this.cachedResources[assetName];
 
             // manage as disposable resource if supported...
             IDisposable disposable = assetobject as IDisposable;
