@@ -148,15 +148,18 @@ namespace Particles.Tests
     }
 
     /// <summary>
-    /// A modifier noting the thread it is applied on.
+    /// A modifier noting the thread it is applied on; it throws while Fail is set.
     /// </summary>
     public sealed class ThreadProbe : IParticleModifier
     {
         public int ThreadId;
+        public bool Fail;
 
         public void Apply( int index, ref ParticleVertex vertex, float currentTime, float elapsed, float duration )
         {
             ThreadId = Environment.CurrentManagedThreadId;
+            if ( Fail )
+                throw new InvalidOperationException( "probe" );
         }
     }
 }

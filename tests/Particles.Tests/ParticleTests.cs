@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using BraveTo.SunBurn.Engine.Rendering;
 using BraveTo.SunBurn.Framework.Content;
 using BraveTo.SunBurn.Framework.Graphics;
@@ -143,6 +144,39 @@ namespace Particles.Tests
         }
 
         [Fact]
+        public void ThreeStepModifiersReachTheirMedianAtTheNormalizedAgeOfAnyLifetime()
+        {
+            // a 2 s life with the median at half of it: at 0.5 s half way to the median, at 1.5 s half way from it to the end
+            ParticleVertex vertex = new ParticleVertex();
+            new Alpha3Modifier( 0f, 1f, 0f, 0.5f ).Apply( 0, ref vertex, 0.5f, 0f, 2f );
+            Assert.InRange( vertex.Color.A, 127, 128 );
+            new Color3Modifier( Red, Green, Blue, 0.5f ).Apply( 0, ref vertex, 1.5f, 0f, 2f );
+            Assert.InRange( vertex.Color.G, 127, 128 );
+            Assert.InRange( vertex.Color.B, 127, 128 );
+        }
+
+        [Fact]
+        public void AFaultOnTheUpdateThreadFailsItsFrameAndTheThreadGoesOn()
+        {
+            using ( ParticleHost host = new ParticleHost( true ) )
+            {
+                ParticleEmitter emitter = ParticleHost.Emitter( TriggerMode.Burst, 0f, 1f, 10f, 4 );
+                ThreadProbe probe = new ThreadProbe { Fail = true };
+                emitter.AddModifier( probe );
+                ParticleSystem system = host.Submit( "Faulty", 100f, emitter );
+                host.Frame();
+                Matrix world = Matrix.Identity;
+                system.Emit( ref world, 0.0, new TriggerContext( 1 ) );
+
+                Task<int> frame = Task.Run( () => host.Frame() );
+                Assert.Equal( 0, Task.WaitAny( new Task[] { frame }, 5000 ) );
+                Assert.Equal( "probe", frame.Exception.InnerException.Message );
+                probe.Fail = false;
+                Assert.Equal( 1, host.Frame() );
+            }
+        }
+
+        [Fact]
         public void OldParticlesRetireAndFreeTheirSlotsAsTheRingBufferWrapsAround()
         {
             using ( ParticleHost host = new ParticleHost() )
@@ -205,8 +239,12 @@ namespace Particles.Tests
         {
             using ( ParticleHost host = new ParticleHost() )
             {
-                ParticleEmitter emitter = ParticleHost.Emitter( TriggerMode.Burst, 0f, 1f, 10f, 8, BlendMode.AlphaBlend );
+                ParticleEmitter emitter = ParticleHost.Emitter( TriggerMode.Burst, 0f, 1f, 10f, 2, BlendMode.AlphaBlend );
                 emitter.Sorted = true;
+                emitter.Sorted = false;
+                emitter.MaxParticles = 8;  // sorting again takes the larger size
+                emitter.Sorted = true;
+                emitter.Offset = new Vector3( 0f, 1f, 0f );
                 host.Submit( "Smoke", 100f, emitter );
                 host.Frame();
                 foreach ( float z in new[] { 5f, 8f, 2f } )
@@ -219,6 +257,7 @@ namespace Particles.Tests
                 ParticleVertex[] vertices = host.DrawnVertices();
                 Assert.Equal( new[] { 2f, 5f, 8f }, Enumerable.Range( 0, 3 ).Select( i => vertices[i * 4].Position.Z ) );
                 Assert.All( Enumerable.Range( 0, 12 ), i => Assert.Equal( vertices[i / 4 * 4].Position, vertices[i].Position ) );
+                Assert.Equal( 1f, vertices[0].Position.Y );  // every corner offset
                 Assert.Equal( 1, host.Device.LastFrameDrawCalls );
             }
         }
@@ -314,6 +353,12 @@ namespace Particles.Tests
                 Assert.Throws<Exception>( () => new ChildEmitter( sorted, ParticleEvent.Die ) );
                 Assert.Throws<Exception>( () => new ParticleTrigger( loose ) );
             }
+            // a trigger whose system is not in the scene waits idle
+            using ( ParticleHost host = new ParticleHost( false ) )
+            {
+                host.Scene.ObjectManager.Submit( new ParticleTrigger() );
+                Assert.Equal( 0, host.Frame() );
+            }
         }
 
         [Fact]
@@ -393,8 +438,8 @@ namespace Particles.Tests
                 Assert.Equal( 2 * ( 2 + 3 ), host.Frame() );  // per trigger: 20/s over 1/8 s, and a burst of 3
 
                 host.Scene.ObjectManager.Remove( removed );
-                host.Manager.Clear();
                 host.Scene.ObjectManager.Remove( system );
+                Assert.Null( host.Manager.Find( "Default" ) );
                 Assert.Null( kept.ParticleSystem );
                 Assert.Same( system, removed.ParticleSystem );
             }

@@ -208,6 +208,9 @@ namespace Enchilada.Particles
         public override void OnRemovedFromManager(IManagerService manager)
         {
             System.Diagnostics.Debug.WriteLine("ParticleSystem " + this.Name + " OnRemovedFromManager");
+            // unregistered first, so that the triggers' look up by name no longer finds this system
+            ((IManager)manager).OwnerSceneInterface.GetManager<ParticleSystemManager>(true).Remove(this);
+            base.OnRemovedFromManager(manager);
             toRemove.Clear();
             foreach (var trigger in activeTriggers)
             {

@@ -7,6 +7,7 @@ using BraveTo.SunBurn.Framework.Graphics.Effects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace Enchilada.Particles
@@ -26,6 +27,7 @@ namespace Enchilada.Particles
         private AutoResetEvent endUpdateEvent = new AutoResetEvent(false);
         private ISceneState currentSceneState;
         private bool exit;
+        private ExceptionDispatchInfo updateException;
 
         /// <summary>
         /// For <see cref="IManager"/> sorting order.
@@ -141,24 +143,39 @@ namespace Enchilada.Particles
             }
         }
 
+        /// <summary>
+        /// Unregisters a particle system from this manager and marks it as not submitted.
+        /// </summary>
+        /// <param name="particleSystem">The <see cref="ParticleSystem"/> to unregister.</param>
+        internal void Remove(ParticleSystem particleSystem)
+        {
+            if (Find(particleSystem.Name) == particleSystem)
+            {
+                particleSystems.Remove(particleSystem.Name);
+                particleSystem.Submitted = false;
+            }
+        }
+
         private void Update()
         {
-            try
+            while (!exit) 
             {
-                while (!exit) 
-                {
-                    startUpdateEvent.WaitOne();
+                startUpdateEvent.WaitOne();
 
+                try
+                {
                     foreach (ParticleSystem particleSystem in particleSystems.Values)
                     {
                         particleSystem.Update(currentSceneState);
                     }
-                    
-                    endUpdateEvent.Set();
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception e)
+                {
+                    // handed to the rendering thread, which throws it as the single threaded update does
+                    updateException = ExceptionDispatchInfo.Capture(e);
+                }
+                
+                endUpdateEvent.Set();
             }
         }
 
@@ -195,6 +212,11 @@ namespace Enchilada.Particles
             if (useMultithread)
             {
                 endUpdateEvent.WaitOne();
+                ExceptionDispatchInfo failed = Interlocked.Exchange(ref updateException, null);
+                if (failed != null)
+                {
+                    failed.Throw();
+                }
             }
 
             foreach (ParticleSystem particleSystem in particleSystems.Values)

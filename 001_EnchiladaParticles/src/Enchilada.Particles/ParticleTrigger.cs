@@ -49,6 +49,11 @@ namespace Enchilada.Particles
             get { return particleSystem; }
             set
             {
+                if (particleSystem != null)
+                {
+                    particleSystem.RemoveTrigger(this);
+                    particleSystem.EmitterCollectionModified -= particleSystem_EmitterCollectionModified;
+                }
                 particleSystem = value;
                 if (particleSystem == null && particleSystemManager !=null)
                 {
@@ -121,6 +126,7 @@ namespace Enchilada.Particles
             base.GetObjectData(info);
 
             SerializationHelper.SerializeFieldOrEnum(ref particleSystemName, info, "ParticleSystemName");
+            SerializationHelper.SerializeFieldOrEnum(ref active, info, "Active");
         }
 
         /// <summary>
@@ -132,6 +138,7 @@ namespace Enchilada.Particles
             base.SetObjectData(info);
 
             particleSystemName = SerializationHelper.DeserializeField<string>(info, "ParticleSystemName");
+            active = SerializationHelper.DeserializeField<bool>(info, "Active");
         }
 
         #endregion
@@ -147,8 +154,11 @@ namespace Enchilada.Particles
             }
             // needs the particle count. Might as well lazy create it here and not while
             // emitting.
-            triggerContext = new TriggerContext(particleSystem.EmitterCount);
-            triggerContext.SetLastTriggerTime(particleSystemManager.CurrentTime);
+            if (particleSystem != null)
+            {
+                triggerContext = new TriggerContext(particleSystem.EmitterCount);
+                triggerContext.SetLastTriggerTime(particleSystemManager.CurrentTime);
+            }
 
             base.OnSubmittedToManager(manager);
         }
@@ -159,6 +169,7 @@ namespace Enchilada.Particles
             if (ParticleSystem != null)
             {
                 ParticleSystem.RemoveTrigger(this);
+                ParticleSystem.EmitterCollectionModified -= particleSystem_EmitterCollectionModified;
             }
         }
 

@@ -80,7 +80,7 @@ namespace Enchilada.Particles
         /// </summary>
         public static int SizeInBytes
         {
-            get { return 53; }
+            get { return 56; }
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Enchilada.Particles.Modifiers
 
         public void Apply(int index, ref ParticleVertex vertex, float currentTime, float elapsedTime, float duration)
         {
-            float particleAge = currentTime - vertex.Time; // age in seconds
+            float particleAge = (currentTime - vertex.Time) / duration; // normalized age
             if (particleAge < MedianAge)
             {
                 float r = particleAge / MedianAge;
@@ -50,7 +50,7 @@ namespace Enchilada.Particles.Modifiers
             }
             else
             {
-                float r = (particleAge - MedianAge) / (duration - MedianAge);
+                float r = (particleAge - MedianAge) / (1 - MedianAge);
                 vertex.Color.A = (byte)(255 * (MedianAlpha + (FinalAlpha - MedianAlpha) * r));
             }
         }

@@ -57,7 +57,7 @@ namespace Enchilada.Particles.Modifiers
 
             Color c2 = new Color(FinalColor, vertex.Color.A);
             
-            float particleAge = currentTime - vertex.Time; // age in seconds
+            float particleAge = (currentTime - vertex.Time) / duration; // normalized age
             if (particleAge < MedianAge)
             {
                 float r = particleAge / MedianAge;
@@ -65,7 +65,7 @@ namespace Enchilada.Particles.Modifiers
             }
             else
             {
-                float r = (particleAge - MedianAge) / (duration - MedianAge);
+                float r = (particleAge - MedianAge) / (1 - MedianAge);
                 vertex.Color = Color.Lerp(c1, c2, r);
             }
         }

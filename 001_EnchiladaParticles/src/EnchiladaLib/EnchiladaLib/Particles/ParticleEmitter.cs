@@ -12,6 +12,7 @@ using BraveTo.SunBurn.Framework.Primitives;
 using BraveTo.SunBurn.Framework.System.Serialization;
 using BraveTo.SunBurn.Engine.Components;
 using BraveTo.SunBurn.Framework.Core;
+using BraveTo.SunBurn.Framework.Misc;
 
 using Enchilada.Particles.Modifiers;
 using BraveTo.SunBurn.Engine.Core;
@@ -357,7 +358,7 @@ namespace Enchilada.Particles
             set
             {
                 sorted = value;
-                if (sorted && sortedVertexArray == null && maxParticles > 0)
+                if (sorted && (sortedVertexArray == null || sortedVertexArray.Length != maxParticles * 4) && maxParticles > 0)
                 {
                     sortedVertexArray = new ParticleVertex[maxParticles * 4];
                 }
@@ -558,7 +559,7 @@ namespace Enchilada.Particles
         /// </summary>
         private Vector2 GetAspectRatio(Texture2D texture)
         {
-            float aspectRatio = texture.Width / this.frameCount;
+            float aspectRatio = (float)texture.Width / this.frameCount;
 
             if (aspectRatio >= texture.Height)
             {
@@ -580,6 +581,8 @@ namespace Enchilada.Particles
         {
             GraphicsDevice graphicsDevice = Platform.Instance.GraphicsDevice;
 
+            DisposalHelper.SafeDispose(ref vertexBuffer);
+            DisposalHelper.SafeDispose(ref indexBuffer);
             vertexBuffer = graphicsDevice.CreateVertexBuffer<ParticleVertex>(maxParticles * 4, true);
             indexBuffer = graphicsDevice.CreateIndexBuffer(false, maxParticles * 6, false);
 
@@ -995,6 +998,7 @@ namespace Enchilada.Particles
                     vertexArray[index + j].Size = vertexArray[index].Size;
                     vertexArray[index + j].Time = currentTime;
                 }
+                vertexArray[index].Position += Offset;
 
                 FireCreateEvents(firstFreeParticle, ref vertexArray[index], currentTime, (float)particleDuration.TotalSeconds);
 
