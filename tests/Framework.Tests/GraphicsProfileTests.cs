@@ -47,8 +47,8 @@ namespace Framework.Tests
         [InlineData( "DirectX9_1", "BlendWriteChannels", 0, false, false )]
         [InlineData( "DirectX9_3_SM2", "BlendWriteChannels", 0, false, true )]
         [InlineData( "DirectX9_1", "BlendSeparateAlpha", 0, false, false )]
-        [InlineData( "Any", "IndexBuffer32", 0, false, false )]
-        [InlineData( "DirectX9_1", "IndexBuffer32", 0, false, true )]
+        [InlineData( "DirectX9_3_SM2", "IndexBuffer32", 0, false, true )]
+        [InlineData( "DirectX9_1", "IndexBuffer32", 0, false, false )]  // 16-bit indices only
         [InlineData( "DirectX9_1", "RenderTargets", 2, false, false )]
         [InlineData( "Any", "RenderTargets", 1, false, true )]
         public void ProfileLimits( string profileName, string kind, int size, bool mipMap, bool supported )

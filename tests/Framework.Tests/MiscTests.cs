@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using BraveTo.SunBurn.Framework.Graphics;
 using BraveTo.SunBurn.Framework.Graphics.Textures;
 using BraveTo.SunBurn.Framework.Input;
 using BraveTo.SunBurn.Framework.Misc;
+using BraveTo.SunBurn.Framework.System.Serialization;
 using Xunit;
 using XnaButtons = Microsoft.Xna.Framework.Input.Buttons;
 using XnaGamePad = Microsoft.Xna.Framework.Input.GamePad;
@@ -17,7 +19,7 @@ using XnaPlayerIndex = Microsoft.Xna.Framework.PlayerIndex;
 namespace Framework.Tests
 {
     /// <summary>
-    /// Job 9: pooled factories, byte swizzles, game pad lookup, linked resources, blend presets, sampler dirty bits.
+    /// Job 9: pooled factories, byte swizzles, game pad lookup, linked resources, blend presets, sampler dirty bits, serialization.
     /// </summary>
     public class MiscTests
     {
@@ -78,6 +80,14 @@ namespace Framework.Tests
                 Assert.True( samplers.HasDirtySamplerStates );
             }
             Assert.Equal( 1, pooled.Disposals );
+        }
+
+        [Fact]
+        public void Serialization_KeepsArraysAndThePlainValuesOfUntypedLists()
+        {
+            ArrayList list = new ArrayList { "text", 3, SurfaceFormat.Color, new[] { 1, 2 } };
+            ArrayList loaded = SerializationHelper.LoadFromXml<ArrayList>( SerializationHelper.SaveToXml( list ) );
+            Assert.Equal( list.Cast<object>(), loaded.Cast<object>() );
         }
 
         [Fact]

@@ -53,6 +53,11 @@ namespace Framework.Tests
                 Assert.Equal( 1, second.Loads );
                 Assert.True( SpinWait.SpinUntil( () => second.BackgroundContentLoadComplete, 5000 ) );
                 Assert.Equal( 1, second.BackgroundLoads );
+                int resets = 0;
+                platform.GraphicsDevice.DeviceReset += ( sender, e ) => resets++;
+                platform.GraphicsDevice.Reset();
+                Assert.Equal( 1, resets );
+                Assert.False( platform.GraphicsDevice.IsDisposed );
 
                 Owned owned = new Owned();
                 platform.AssignOwnership( (IDisposable)owned );
@@ -96,6 +101,7 @@ namespace Framework.Tests
 
                 Assert.Equal( new[] { 1, 1, 1, 1, 1, 1 }, new[] { a.Loads, b.Loads, a.Updates, b.Updates, a.Draws, b.Draws } );
                 Assert.True( SpinWait.SpinUntil( () => a.BackgroundLoads == 1 && b.BackgroundLoads == 1, 5000 ) );
+                Assert.True( SpinWait.SpinUntil( () => a.BackgroundContentLoadComplete && b.BackgroundContentLoadComplete, 5000 ) );
                 RenderTargetBinding[] targets = new RenderTargetBinding[ GraphicsDevice.MaximumActiveRenderTargets ];
                 device.GetRenderTargets( targets );
                 Assert.Null( targets[ 0 ].RenderTarget );

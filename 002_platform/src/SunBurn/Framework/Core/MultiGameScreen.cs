@@ -42,12 +42,15 @@ namespace BraveTo.SunBurn.Framework.Core
 
 
         /// <summary>
-        /// Calls LoadContentInBackground on each contained screen.
+        /// Calls LoadContentInBackground on each contained screen, marking each complete when it is done.
         /// </summary>
         public override void LoadContentInBackground()
         {
             foreach ( GameScreen screen in GameScreens )
+            {
                 screen.LoadContentInBackground();
+                screen.BackgroundContentLoadComplete = true;
+            }
         }
 
 

@@ -329,7 +329,7 @@ namespace BraveTo.SunBurn.Framework.Graphics
                 DeviceReset(this, null);
         }
 
-        public virtual void Reset() { Dispose(); }
+        public virtual void Reset() { OnReset(); }
 
         #endregion
 

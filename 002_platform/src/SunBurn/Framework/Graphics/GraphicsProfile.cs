@@ -304,7 +304,7 @@ namespace BraveTo.SunBurn.Framework.Graphics
 
         public override bool Support32BitIndices
         {
-            get { return true; }
+            get { return false; }
         }
         public override bool NonPowerOfTwoMipMapTextures
         {

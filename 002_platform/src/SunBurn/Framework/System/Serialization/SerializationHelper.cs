@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
@@ -108,7 +109,13 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
                 else if ( value is IList )
                 {
                     foreach ( object item in (IList)value )
-                        element.Add( ToElement( ItemElement, item ) );
+                    {
+                        XElement itemElement = ToElement( ItemElement, item );
+                        // a plain list's items name their type, since the list does not
+                        if ( item != null && ItemType( type ) == typeof( object ) )
+                            itemElement.SetAttributeValue( TypeAttribute, item.GetType().AssemblyQualifiedName );
+                        element.Add( itemElement );
+                    }
                 }
             }
             return element;
@@ -119,7 +126,14 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
         {
             XAttribute typeName = element.Attribute( TypeAttribute );
             if ( typeName != null )
-                type = Type.GetType( typeName.Value, true );
+            {
+                // only a type of the expected kind; in an untyped place, only a kind that this helper writes
+                Type stored = Type.GetType( typeName.Value, true );
+                if ( !type.IsAssignableFrom( stored ) || ( type == typeof( object ) && !( stored.IsValueType || stored == typeof( string )
+                    || typeof( IFullSerializable ).IsAssignableFrom( stored ) || typeof( IList ).IsAssignableFrom( stored ) ) ) )
+                    throw new InvalidDataException( "Stored type " + stored + " is not a " + type + "." );
+                type = stored;
+            }
 
             if ( type == typeof( string ) )
                 return element.Value;
@@ -130,7 +144,9 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
             if ( !type.IsValueType && typeName == null )
                 return null;
 
-            object value = Activator.CreateInstance( type, true );
+            object value = type.IsArray
+                ? Array.CreateInstance( type.GetElementType(), element.Elements( ItemElement ).Count() )
+                : Activator.CreateInstance( type, true );
             if ( type.IsValueType )
             {
                 foreach ( FieldInfo field in type.GetFields( StructFields ) )
@@ -144,11 +160,24 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
                 ( (IFullSerializable)value ).SetObjectData( new SerializationData( element ) );
             else if ( value is IList )
             {
-                Type itemType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof( object );
+                int index = 0;
                 foreach ( XElement item in element.Elements( ItemElement ) )
-                    ( (IList)value ).Add( FromElement( item, itemType ) );
+                {
+                    if ( type.IsArray )
+                        ( (IList)value )[index++] = FromElement( item, ItemType( type ) );
+                    else
+                        ( (IList)value ).Add( FromElement( item, ItemType( type ) ) );
+                }
             }
             return value;
+        }
+
+
+        private static Type ItemType( Type listType )
+        {
+            if ( listType.IsArray )
+                return listType.GetElementType();
+            return listType.IsGenericType ? listType.GetGenericArguments()[0] : typeof( object );
         }
 
         #endregion

@@ -156,7 +156,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites
         /// <param name="position">Specifies the position of the sprite (the center or top left, based on centerOrigin).</param>
         /// <param name="scale">Specifies a scaling factor of the sprite.</param>
         /// <param name="rotation">Radians describing counter-clockwise rotation about the center.</param>
-        /// <param name="origin">Normalized center of scaling and rotation (0 to 1).</param>
+        /// <param name="origin">Center of scaling and rotation, in pixels of the texture, or of the source rectangle when one is given.</param>
         /// <param name="color">Specifies a color blend. Use Color.White for no change.</param>
         /// <param name="layerDepth">Draw depth of the sprite, lower values are on top of higher values given the same effect.</param>
         /// <param name="sourceRectangle">If defined, sample from this texture rectangle.</param>
