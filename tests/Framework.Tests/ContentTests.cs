@@ -148,16 +148,17 @@ namespace Framework.Tests
         [InlineData( "XNC", 'w', 5, "Int32Reader", "Asset is not a valid xnb file." )]
         [InlineData( "XNB", 'x', 5, "Int32Reader", "Asset is not compiled for the Windows platform." )]
         [InlineData( "XNB", 'w', 4, "Int32Reader", "Asset is the wrong version." )]
+        [InlineData( "XNB", 'w', 5, "Int32Reader", "Asset is compressed; only uncompressed xnb files are supported.", 0x80 )]
         [InlineData( "XNB", 'w', 5, "ReflectiveReader`1[[Game.Thing, Game]]", "Reading content types via reflection is not supported. Please ensure all types written by the content pipeline use a ContentTypeWriter class." )]
         [InlineData( "XNB", 'w', 5, "EffectReader", "Xna 4.0 effects not supported. Instead set the fx file importer and processor to 'FX Shader - XNA Framework'." )]
         [InlineData( "XNB", 'w', 5, "TextureReader", "Unable to read pure Texture objects from content database, ensure content writer saves as type Texture2D or similar." )]
-        public void RefusedAssetsFailWithTheCodesMessage( string magic, char platform, byte version, string reader, string message )
+        public void RefusedAssetsFailWithTheCodesMessage( string magic, char platform, byte version, string reader, string message, byte flags = 0 )
         {
             using ( new XNAPlatform( GraphicsProfile.Any ) )
             {
                 XnbWriter xnb = new XnbWriter();
                 xnb.WriteObject( Reader + reader, w => w.Write( 1 ) );
-                ContentDatabase db = Database( "Job2Refused", new Dictionary<string, byte[]> { { "Bad", xnb.ToArray( platform, version, magic ) } } );
+                ContentDatabase db = Database( "Job2Refused", new Dictionary<string, byte[]> { { "Bad", xnb.ToArray( platform, version, magic, flags ) } } );
 
                 Exception error = Assert.Throws<Exception>( () => db.Load<object>( "Bad" ) );
                 Assert.Equal( message, error.Message );

@@ -67,7 +67,7 @@ namespace ContentBuilding
         }
 
         /// <summary>The whole XNB file.</summary>
-        public byte[] ToArray( char platform = 'w', byte version = 5, string magic = "XNB" )
+        public byte[] ToArray( char platform = 'w', byte version = 5, string magic = "XNB", byte flags = 0 )
         {
             Data.Flush();
             MemoryStream content = new MemoryStream();
@@ -87,8 +87,10 @@ namespace ContentBuilding
             header.Write( Encoding.ASCII.GetBytes( magic ) );
             header.Write( (byte)platform );
             header.Write( version );
-            header.Write( (byte)0 );
+            header.Write( flags );
             header.Write( (uint)( 10 + content.Length ) );
+            if ( ( flags & 0x80 ) != 0 )
+                header.Write( (uint)content.Length );  // the size it would have uncompressed
             header.Write( content.ToArray() );
             header.Flush();
             return file.ToArray();

@@ -96,6 +96,9 @@ namespace BraveTo.SunBurn.Framework.Content
             if (readerversion != 5)
                 throw new Exception("Asset is the wrong version.");
 
+            if (isCompressed)
+                throw new Exception("Asset is compressed; only uncompressed xnb files are supported.");
+
             //read through the readers
             int readerscount = Read7BitEncodedInt();
             readers = new ContentTypeReader[readerscount];
