@@ -58,6 +58,8 @@ namespace AvatarHollow_Xbox360Release
 
                     if (storageDevice == null || !storageDevice.IsConnected)
                     {
+                        // cancelled or removed: ask for a device again
+                        savingState = SavingState.ShowStorageDevice;
                         return;
                     }
 
@@ -83,6 +85,7 @@ namespace AvatarHollow_Xbox360Release
                     }
                     else
                     {
+                        bool failed = false;
                         try
                         {
                             if (operation == StorageOperation.Save)
@@ -103,6 +106,7 @@ namespace AvatarHollow_Xbox360Release
                         catch (Exception e)
                         {
                             Console.WriteLine(e.StackTrace);
+                            failed = true;
                         }
                         finally
                         {
@@ -115,7 +119,8 @@ namespace AvatarHollow_Xbox360Release
                             // Set variables to null to signal that we have finished.
                             storageContainer = null;
 
-                            savingState = SavingState.SavingComplete;
+                            // a failed operation is not complete: ask for a device again
+                            savingState = failed ? SavingState.ShowStorageDevice : SavingState.SavingComplete;
                         }
                     }
                     break;

@@ -110,10 +110,10 @@ namespace AvatarHollow_Xbox360Release
 				avatarRenderer.World = worldXNA;
 				avatarRenderer.Projection = projectionXNA;
 				avatarRenderer.View = viewXNA;
-				avatarRenderer.Draw( animations[( int )currentAnimationType] );
 				avatarRenderer.AmbientLightColor = xnaAmbientColor;
 				avatarRenderer.LightColor = xnaDiffuseColor;
 				avatarRenderer.LightDirection = xnaLightDirection;
+				avatarRenderer.Draw( animations[( int )currentAnimationType] );
 
 
                 BonesToWorldSpace();
@@ -210,8 +210,11 @@ namespace AvatarHollow_Xbox360Release
                 profile = (result.AsyncState as Gamer).EndGetProfile(result);
 
 
-                Microsoft.Xna.Framework.Graphics.Texture2D picture = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(xnaDevice,
-                              profile.GetGamerPicture());
+                Microsoft.Xna.Framework.Graphics.Texture2D picture;
+                using (System.IO.Stream gamerPicture = profile.GetGamerPicture())
+                {
+                    picture = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(xnaDevice, gamerPicture);
+                }
 
                 this.profileImage = Platform.Instance.GraphicsDevice.CreateTexture2D(picture.Width, picture.Height, false, false, SurfaceFormat.Color, true);
 
