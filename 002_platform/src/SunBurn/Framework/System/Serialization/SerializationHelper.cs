@@ -108,11 +108,12 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
                     ( (IFullSerializable)value ).GetObjectData( new SerializationData( element ) );
                 else if ( value is IList )
                 {
+                    // a plain list's items name their type, since the list does not
+                    bool untyped = ItemType( type ) == typeof( object );
                     foreach ( object item in (IList)value )
                     {
                         XElement itemElement = ToElement( ItemElement, item );
-                        // a plain list's items name their type, since the list does not
-                        if ( item != null && ItemType( type ) == typeof( object ) )
+                        if ( item != null && untyped )
                             itemElement.SetAttributeValue( TypeAttribute, item.GetType().AssemblyQualifiedName );
                         element.Add( itemElement );
                     }
@@ -160,13 +161,14 @@ namespace BraveTo.SunBurn.Framework.System.Serialization
                 ( (IFullSerializable)value ).SetObjectData( new SerializationData( element ) );
             else if ( value is IList )
             {
+                Type itemType = ItemType( type );
                 int index = 0;
                 foreach ( XElement item in element.Elements( ItemElement ) )
                 {
                     if ( type.IsArray )
-                        ( (IList)value )[index++] = FromElement( item, ItemType( type ) );
+                        ( (IList)value )[index++] = FromElement( item, itemType );
                     else
-                        ( (IList)value ).Add( FromElement( item, ItemType( type ) ) );
+                        ( (IList)value ).Add( FromElement( item, itemType ) );
                 }
             }
             return value;
