@@ -223,13 +223,13 @@ namespace Game.Tests
             Assert.Equal( new[] { "BasicSword", "Bow" }, program.player.itemManager.items.Select( i => i.name ) );
             Assert.Equal( new[] { "Rage" }, program.player.skills );
 
-            // a save that can't be read is not taken as loaded, nor written over: a device is asked for again
+            // a save that can't be read ends the load request, so the game goes on, and is not written over
             string file = Path.Combine( _Storage, "AvatarHollow", "AvatarHollow.dat" );
             File.WriteAllText( file, "not a save" );
             storage.CreateStorageRequest( StorageOperation.Load );
             for ( int i = 0; i < 3; i++ )
                 storage.UpdateStorage();
-            Assert.Equal( SavingState.ShowStorageDevice, storage.savingState );
+            Assert.Equal( SavingState.SavingComplete, storage.savingState );
             Assert.Equal( "not a save", File.ReadAllText( file ) );
         }
 

@@ -119,8 +119,8 @@ namespace AvatarHollow_Xbox360Release
                             // Set variables to null to signal that we have finished.
                             storageContainer = null;
 
-                            // a failed operation is not complete: ask for a device again
-                            savingState = failed ? SavingState.ShowStorageDevice : SavingState.SavingComplete;
+                            // a failed save is not complete: ask for a device again
+                            savingState = failed && operation == StorageOperation.Save ? SavingState.ShowStorageDevice : SavingState.SavingComplete;
                         }
                     }
                     break;
