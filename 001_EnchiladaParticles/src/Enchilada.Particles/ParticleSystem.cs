@@ -86,7 +86,7 @@ namespace Enchilada.Particles
 
         public void Save(Stream stream)
         {
-            SerializationHelper.SaveToStream((object)this, stream);
+            SerializationHelper.SaveToStream(this, stream);
         }
 
         public string SaveToXml()
@@ -96,8 +96,7 @@ namespace Enchilada.Particles
 
         public static ParticleSystem LoadFromXml(string xml)
         {
-            var fuck = SerializationHelper.LoadFromXml<ParticleSystem>(xml);
-            return fuck;
+            return SerializationHelper.LoadFromXml<ParticleSystem>(xml);
         }
 
         public int EmitterCount { get { return emitters.Count; } }
