@@ -18,7 +18,7 @@ namespace Enchilada.Particles.Modifiers
         private ParticleSystem particleSystem;
         private ParticleEvent eventType;
         private string particleSystemName;
-        private TriggerContext[] particleTriggerContexts = new TriggerContext[10000];
+        private TriggerContext[] particleTriggerContexts = new TriggerContext[ParticleEmitter.MAX_PARTICLES];
 
         public ChildEmitter()
         {
