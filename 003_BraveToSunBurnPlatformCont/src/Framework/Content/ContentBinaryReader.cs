@@ -32,17 +32,17 @@ namespace BraveTo.SunBurn.Framework.Content
 
         public T ReadObject<T>(ContentTypeReader typeReader)
         {
-            T t = default(T);
+            T result = default(T);
             if (typeReader.SupportsBackgroundLoading)
             {
-                t = (T)typeReader.Read(this);
+                result = (T)typeReader.Read(this);
             }
             else
             {
                 WorkDispatcher workdispatcher = Platform.Instance.SystemDevice.MainThreadWorkDispatcher;
                 TaskMethodDelegate td = new TaskMethodDelegate(() =>
                 {
-                    t = (T)typeReader.Read(this);
+                    result = (T)typeReader.Read(this);
                     return;
                 });
                 workdispatcher.Invoke(td);
@@ -50,20 +50,20 @@ namespace BraveTo.SunBurn.Framework.Content
 
             if (this.ParentContentDatabase != null)
             {
-                IDisposable disposable = t as IDisposable;
+                IDisposable disposable = result as IDisposable;
                 if (disposable != null)
                 {
                     this.ParentContentDatabase.AssignOwnership(disposable);
                 }
             }
 
-            return t;
+            return result;
         }
 
         public T ReadExternalReference<T>()
         {
-            string text = this.ReadString();
-            if (string.IsNullOrEmpty(text))
+            string assetname = this.ReadString();
+            if (string.IsNullOrEmpty(assetname))
             {
                 return default(T);
             }
@@ -71,8 +71,8 @@ namespace BraveTo.SunBurn.Framework.Content
             {
                 throw new Exception("Cannot read external asset references unless a parent content database is provided.");
             }
-            text = Platform.Instance.SystemDevice.Path.Combine(this.MainAssetPath, text);
-            return this.ParentContentDatabase.Load<T>(text);
+            assetname = Platform.Instance.SystemDevice.Path.Combine(this.MainAssetPath, assetname);
+            return this.ParentContentDatabase.Load<T>(assetname);
         }
 
         public void ReadSharedResource<T>(Action<T> fixupcallback)

@@ -98,9 +98,9 @@ namespace BraveTo.SunBurn.Framework.Content
             // the next time the resource is loaded, Load will do the actual refresh...
         }
 
-        private string GetAssetPath(string v)
+        private string GetAssetPath(string assetName)
         {
-            string path = Platform.Instance.SystemDevice.Path.GetAbsolutePath(v);
+            string path = Platform.Instance.SystemDevice.Path.GetAbsolutePath(assetName);
             return (path.ToLower().Replace('/', '\\'));
         }
 

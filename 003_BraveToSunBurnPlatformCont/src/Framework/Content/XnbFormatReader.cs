@@ -26,14 +26,14 @@ namespace BraveTo.SunBurn.Framework.Content
 
         public T ReadObject<T>()
         {
-            int v = Read7BitEncodedInt();
-            if (v <= 0)
+            int readerindex = Read7BitEncodedInt();
+            if (readerindex <= 0)
                 return default(T);
 
             if (readers == null)
                 throw new Exception("Can only call ReadObject() after calling ReadAsset()."); //use readasset
 
-            return ReadObject<T>(readers[v - 1]);
+            return ReadObject<T>(readers[readerindex - 1]);
         }
 
 
@@ -208,10 +208,10 @@ namespace BraveTo.SunBurn.Framework.Content
                     //split off the ','s and test for additional children
                     string types = typename.Substring(typeStart + 1, typeEnd - typeStart);
 
-                    List<string> onetype = new List<string>();
-                    ExtractNextTypename(types, onetype); //gets the names with the dimension commas
+                    List<string> subtypenames = new List<string>();
+                    ExtractNextTypename(types, subtypenames); //gets the names with the dimension commas
 
-                    foreach (string type in onetype) //process all subtypes
+                    foreach (string type in subtypenames) //process all subtypes
                     {
                         Typereference newtype = new Typereference();
                         newtype.ExtractTypes(type);

@@ -51,27 +51,27 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
                 }
             }
 
-            SoundEffect sound_donttouch = null;
+            SoundEffect sound = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                sound_donttouch = Platform.Instance.AudioDevice.CreateSoundEffect(data, 0, datacount, samplerate,
+                sound = Platform.Instance.AudioDevice.CreateSoundEffect(data, 0, datacount, samplerate,
                     bitspersample, (AudioChannels)channels, loopstart, looplength);
             });
 
-            return sound_donttouch;
+            return sound;
         }
 
 
-        ushort Swizzle16(byte[] v, int offset)
+        ushort Swizzle16(byte[] bytes, int offset)
         {
-            return (ushort)(v[offset] | v[offset + 1] << 8);
+            return (ushort)(bytes[offset] | bytes[offset + 1] << 8);
         }
 
 
-        uint Swizzle32(byte[] v, int offset)
+        uint Swizzle32(byte[] bytes, int offset)
         {
-            return (uint)(v[offset] | v[offset + 1] << 8 | v[offset + 2] << 16 | v[offset + 3] << 24);
+            return (uint)(bytes[offset] | bytes[offset + 1] << 8 | bytes[offset + 2] << 16 | bytes[offset + 3] << 24);
         }
     }
 }

@@ -35,14 +35,14 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
             if (reader.ReadBoolean()) //if it has a default char
                 defaultchar = reader.ReadChar();
 
-            Font font_donotspossa = null;
+            Font font = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                font_donotspossa = new Font(texture, characters, charbounds, charcropping, lineSpacing, spacing, kern, defaultchar);
+                font = new Font(texture, characters, charbounds, charcropping, lineSpacing, spacing, kern, defaultchar);
             });
 
-            return font_donotspossa;
+            return font;
         }
     }
 }

@@ -23,16 +23,16 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
             int levelCount;
             byte[][] mipdata = ReadDataFromBinaryReader(input, out format, out width, out height, out levelCount);
 
-            Texture2D texture_donttouch = null;
+            Texture2D texture = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                texture_donttouch = Platform.Instance.GraphicsDevice.CreateTexture2D(width, height, levelCount > 1,
+                texture = Platform.Instance.GraphicsDevice.CreateTexture2D(width, height, levelCount > 1,
                     true, format, false);
-                texture_donttouch.SetData(mipdata);
+                texture.SetData(mipdata);
             });
 
-            return texture_donttouch;
+            return texture;
         }
 
 

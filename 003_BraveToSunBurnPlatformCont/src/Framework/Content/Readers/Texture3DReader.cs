@@ -45,16 +45,16 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
                 }
             }
 
-            Texture3D texture_donttouch = null;
+            Texture3D texture = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                texture_donttouch = Platform.Instance.GraphicsDevice.CreateTexture3D(width, height, depth, levelCount > 1,
+                texture = Platform.Instance.GraphicsDevice.CreateTexture3D(width, height, depth, levelCount > 1,
                     true, format, false);
-                texture_donttouch.SetData(mipdata);
+                texture.SetData(mipdata);
             });
 
-            return texture_donttouch;
+            return texture;
         }
     }
 }

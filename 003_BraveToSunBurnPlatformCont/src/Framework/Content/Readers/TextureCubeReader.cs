@@ -49,16 +49,16 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
                 }
             }
 
-            TextureCube textureCube_donttouch = null;
+            TextureCube textureCube = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                textureCube_donttouch = Platform.Instance.GraphicsDevice.CreateTextureCube(size, levelCount > 1, true, format, 
+                textureCube = Platform.Instance.GraphicsDevice.CreateTextureCube(size, levelCount > 1, true, format, 
                     false);
-                textureCube_donttouch.SetData(facedata);
+                textureCube.SetData(facedata);
             });
 
-            return textureCube_donttouch;
+            return textureCube;
         }
     }
 }

@@ -32,15 +32,15 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
             //platform when loaded into memory.
             SwizzleBytesData(data, declaration);
 
-            VertexBuffer buffer_donotspossa = null;
+            VertexBuffer buffer = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                buffer_donotspossa = Platform.Instance.GraphicsDevice.CreateVertexBuffer(declaration, vertexcount, false);
-                buffer_donotspossa.SetData(data);
+                buffer = Platform.Instance.GraphicsDevice.CreateVertexBuffer(declaration, vertexcount, false);
+                buffer.SetData(data);
             });
 
-            return buffer_donotspossa;
+            return buffer;
         }
 
 

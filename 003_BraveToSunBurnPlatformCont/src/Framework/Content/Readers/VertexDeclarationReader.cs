@@ -28,14 +28,14 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
                 elements[i] = new VertexElement(offset, format, usage, index);
             }
 
-            VertexDeclaration vertexDeclaration_donttouch = null;
+            VertexDeclaration vertexDeclaration = null;
 
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(delegate
             {
-                vertexDeclaration_donttouch = Platform.Instance.GraphicsDevice.CreateVertexDeclaration(vertexstride, elements);
+                vertexDeclaration = Platform.Instance.GraphicsDevice.CreateVertexDeclaration(vertexstride, elements);
             });
 
-            return vertexDeclaration_donttouch;
+            return vertexDeclaration;
         }
     }
 }
