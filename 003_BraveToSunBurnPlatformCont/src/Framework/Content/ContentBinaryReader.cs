@@ -39,13 +39,10 @@ namespace BraveTo.SunBurn.Framework.Content
             }
             else
             {
-                WorkDispatcher workdispatcher = Platform.Instance.SystemDevice.MainThreadWorkDispatcher;
-                TaskMethodDelegate td = new TaskMethodDelegate(() =>
+                Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(new TaskMethodDelegate(() =>
                 {
                     result = (T)typeReader.Read(this);
-                    return;
-                });
-                workdispatcher.Invoke(td);
+                }));
             }
 
             if (this.ParentContentDatabase != null)

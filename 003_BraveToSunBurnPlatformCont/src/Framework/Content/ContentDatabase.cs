@@ -100,8 +100,7 @@ namespace BraveTo.SunBurn.Framework.Content
 
         private string GetAssetPath(string assetName)
         {
-            string path = Platform.Instance.SystemDevice.Path.GetAbsolutePath(assetName);
-            return (path.ToLower().Replace('/', '\\'));
+            return Platform.Instance.SystemDevice.Path.GetAbsolutePath(assetName).ToLower().Replace('/', '\\');
         }
 
         /// <summary>
@@ -134,7 +133,7 @@ namespace BraveTo.SunBurn.Framework.Content
             }
 
             // cache with specified name and with the file system's name...
-            this.cachedResources[assetName] = (object)assetobject;
+            this.cachedResources[assetName] = assetobject;
             this.cachedResources[lowercaseassetname] = this.cachedResources[assetName];
 
             // manage as disposable resource if supported...
@@ -190,8 +189,7 @@ namespace BraveTo.SunBurn.Framework.Content
                     {
                         int datasize = reader.ReadInt32();
                         byte[] contentdata = reader.ReadBytes(datasize);
-                        var memory = new MemoryStream(contentdata, false);
-                        return memory;
+                        return new MemoryStream(contentdata, false);
                     }
                 }
             }
@@ -201,8 +199,7 @@ namespace BraveTo.SunBurn.Framework.Content
         {
             using (XnbFormatReader reader = new XnbFormatReader(stream, this, assetName))
             {
-                T t = reader.ReadAsset<T>();
-                return t;
+                return reader.ReadAsset<T>();
             }
         }
     }

@@ -15,8 +15,7 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
             ulong data = input.ReadUInt64();
             long ticks = unchecked((long)(data & ~KindFilter));
             DateTimeKind kind = unchecked((DateTimeKind)((data >> 62) & 3L));
-            DateTime time = new DateTime(ticks, kind);
-            return time;
+            return new DateTime(ticks, kind);
         }
     }
 }

@@ -40,8 +40,7 @@ namespace BraveTo.SunBurn.Framework.Content.Readers
             Platform.Instance.SystemDevice.MainThreadWorkDispatcher.Invoke(
                 delegate
                     {
-                        EffectProgram program = Platform.Instance.GraphicsDevice.CreateEffectProgram(effectbytecodes);
-                        effect = new Effect(program);
+                        effect = new Effect(Platform.Instance.GraphicsDevice.CreateEffectProgram(effectbytecodes));
                     }
                 );
             return effect;

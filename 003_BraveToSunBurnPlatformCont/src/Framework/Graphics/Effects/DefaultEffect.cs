@@ -655,8 +655,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
             if (materialDirty)
             {
                 // set the material color
-                Vector4 color = new Vector4(diffuseColor,alpha);
-                pMaterialColor.SetValue(color);
+                pMaterialColor.SetValue(new Vector4(diffuseColor,alpha));
 
                 materialDirty = false;
             }

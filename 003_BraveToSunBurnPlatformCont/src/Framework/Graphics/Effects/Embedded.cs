@@ -15,8 +15,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
 
         public static EffectProgram GetEmbeddedEffectProgram(string effectname)
         {
-            Effect effect = db.Load<Effect>(effectname);
-            return effect.Program;
+            return db.Load<Effect>(effectname).Program;
         }
     }
 }
