@@ -19,9 +19,7 @@ namespace AvatarHollow_Xbox360Release
             if (cbr == null)
                 throw new Exception("Reader requires an xnb file stream.");
 
-            AvatarBlendedAnimation anim = new AvatarBlendedAnimation();
-            
-            return anim;
+            return new AvatarBlendedAnimation();
         }
     }
 }

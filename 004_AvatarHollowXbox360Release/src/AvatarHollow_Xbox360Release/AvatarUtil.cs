@@ -61,8 +61,7 @@ namespace AvatarHollow_Xbox360Release
             ad = animationReferenceData[(int)AvatarAnimations.CastFinal];
             d[(int)AvatarAnimations.CastFinal] = new CustomAvatarAnimationPlayer(ad.Name, ad.Length, ad.Keyframes, null);
 
-            AvatarAnimation anim = new AvatarAnimation(AvatarAnimationPreset.Stand1);
-            d[(int)AvatarAnimations.Idle] = anim;
+            d[(int)AvatarAnimations.Idle] = new AvatarAnimation(AvatarAnimationPreset.Stand1);
 
             return d;
         }
