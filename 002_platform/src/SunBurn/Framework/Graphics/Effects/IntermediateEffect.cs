@@ -159,8 +159,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
             public void Read(BinaryReader stream)
             {
                 Type = (ShaderType)stream.ReadInt32();
-                int len = stream.ReadInt32();
-                Bytecode = stream.ReadBytes(len);
+                Bytecode = stream.ReadBytes(stream.ReadInt32());
             }
 
             public void Write(BinaryWriter stream)

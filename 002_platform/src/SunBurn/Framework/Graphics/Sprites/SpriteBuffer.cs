@@ -205,8 +205,8 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites
             var sprite_count = sprites.Count;
             var vertex_stride = vertexDeclaration.VertexStride;
             var quad_stride = 4 * vertex_stride;
-            var vertex_size = (int)(sprite_count * quad_stride);
-            var index_size = (int)(sprite_count * 6) ;
+            var vertex_size = sprite_count * quad_stride;
+            var index_size = sprite_count * 6;
 
             // size vertex and index buffers as needed... only grow buffers, never shrink (wasteful)
             if (vertex_size > vertices.Length)

@@ -160,7 +160,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Textures
             var sourcemipcount = LevelCount;
             var width = Width;
             var height = Height;
-            var bitdepth = (int)SurfaceFormatExtension.GetBitDepthInBytes(Format);
+            var bitdepth = SurfaceFormatExtension.GetBitDepthInBytes(Format);
 
             // skip mip levels that would be too small for the destination texture
             var skiplevels = sourcemipcount - destination.LevelCount;

@@ -27,8 +27,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
 
         static VertexPositionColor()
         {
-            GraphicsDevice d = Platform.Instance.GraphicsDevice;
-            VertexDeclarationStatic = d.CreateVertexDeclaration
+            VertexDeclarationStatic = Platform.Instance.GraphicsDevice.CreateVertexDeclaration
             (
                 new[]
                 {

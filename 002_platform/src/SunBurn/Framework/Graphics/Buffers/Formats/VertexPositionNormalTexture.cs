@@ -33,8 +33,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
 
         static VertexPositionNormalTexture()
         {
-            GraphicsDevice d = Platform.Instance.GraphicsDevice;
-            VertexDeclarationStatic = d.CreateVertexDeclaration
+            VertexDeclarationStatic = Platform.Instance.GraphicsDevice.CreateVertexDeclaration
             (
                 new[]
                 {

@@ -28,8 +28,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
 
         static VertexPositionTexture()
         {
-            GraphicsDevice d = Platform.Instance.GraphicsDevice;
-            VertexDeclarationStatic = d.CreateVertexDeclaration
+            VertexDeclarationStatic = Platform.Instance.GraphicsDevice.CreateVertexDeclaration
             (
                 new[]
                 {
