@@ -411,7 +411,7 @@ namespace BraveTo.SunBurn.Framework.Driver.Xna.Graphics
 
         #endregion
 
-        protected override void Dispose( bool value )
+        protected override void Dispose( bool disposing )
         {
             ResetTextures();
             SetBuffers( null, null, 0 );

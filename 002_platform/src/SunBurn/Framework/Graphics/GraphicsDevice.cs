@@ -227,7 +227,7 @@ namespace BraveTo.SunBurn.Framework.Graphics
         /// <summary>
         /// Platform-defined graphics device disposal.
         /// </summary>
-        protected abstract void Dispose(bool value);
+        protected abstract void Dispose(bool disposing);
 
         /// <summary>
         /// Renders primitives from the currently set index buffer, index offset + vertex offset.

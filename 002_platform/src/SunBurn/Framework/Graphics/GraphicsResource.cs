@@ -27,10 +27,10 @@ namespace BraveTo.SunBurn.Framework.Graphics
         public bool FindLinkedResource<T>(out T resource) where T : class, IDisposable
         {
             resource = null;
-            IDisposable obj;
-            if (!_LinkedResources.TryGetValue(typeof(T), out obj))
+            IDisposable linkedResource;
+            if (!_LinkedResources.TryGetValue(typeof(T), out linkedResource))
                 return false;
-            resource = obj as T;
+            resource = linkedResource as T;
             return true;
         }
 

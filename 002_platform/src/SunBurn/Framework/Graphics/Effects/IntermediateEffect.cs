@@ -119,9 +119,9 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
                     code.Write(stream);
                 }
                 stream.Write(ConstantBuffers.Count);
-                foreach (KeyValuePair<string, ConstantBuffer> ConstantBuffer in ConstantBuffers)
+                foreach (KeyValuePair<string, ConstantBuffer> buffer in ConstantBuffers)
                 {
-                    ConstantBuffer.Value.Write(stream);
+                    buffer.Value.Write(stream);
                 }
 
                 stream.Write(Techniques.Count);
@@ -131,9 +131,9 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects
                 }
 
                 stream.Write(SamplerStates.Count);
-                foreach (KeyValuePair<string, SamplerState> SamplerState in SamplerStates)
+                foreach (KeyValuePair<string, SamplerState> state in SamplerStates)
                 {
-                    SamplerState.Value.Write(stream);
+                    state.Value.Write(stream);
                 }
             }
             #endregion
