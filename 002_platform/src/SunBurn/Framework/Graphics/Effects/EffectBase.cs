@@ -1,11 +1,5 @@
 using BraveTo.SunBurn.Framework.Primitives;
 
-using XnaColor = BraveTo.SunBurn.Framework.Primitives.Color;
-using XnaMatrix = BraveTo.SunBurn.Framework.Primitives.Matrix;
-using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
-using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
-using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
-
 namespace BraveTo.SunBurn.Framework.Graphics.Effects {
     #region EffectParameterType
 
@@ -60,29 +54,29 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects {
         /// <summary>
         /// Gets or sets the current world transformation.
         /// </summary>
-        XnaMatrix World { get; set; }
+        Matrix World { get; set; }
         /// <summary>
         /// Gets or sets the current view transformation.
         /// </summary>
-        XnaMatrix View { get; set; }
+        Matrix View { get; set; }
         /// <summary>
         /// Gets or sets the current projection transformation.
         /// </summary>
-        XnaMatrix Projection { get; set; }
+        Matrix Projection { get; set; }
 
         /// <summary>
         /// Sets the world and world-to-object matrices in an effect.
         /// </summary>
         /// <param name="world">Object world transformation.</param>
         /// <param name="worldtoobj">Inverse transpose of the world transformation.</param>
-        void SetWorldAndWorldToObject(ref XnaMatrix world, ref XnaMatrix worldtoobj);
+        void SetWorldAndWorldToObject(ref Matrix world, ref Matrix worldtoobj);
 
         /// <summary>
         /// Sets the world and world-to-object matrices in an effect.
         /// </summary>
         /// <param name="world">Object world transformation.</param>
         /// <param name="worldtoobj">Inverse transpose of the world transformation.</param>
-        void SetWorldAndWorldToObject(XnaMatrix world, XnaMatrix worldtoobj);
+        void SetWorldAndWorldToObject(Matrix world, Matrix worldtoobj);
 
         /// <summary>
         /// Sets the view and projection matrices and parameters in an effect.
@@ -91,7 +85,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects {
         /// <param name="viewtoworld">Inverse transpose of the view transformation.</param>
         /// <param name="projection">Projection transformation.</param>
         /// <param name="projectiontoview">Inverse transpose of the projection transformation.</param>
-        void SetViewAndProjection(ref XnaMatrix view, ref XnaMatrix viewtoworld, ref XnaMatrix projection, ref XnaMatrix projectiontoview);
+        void SetViewAndProjection(ref Matrix view, ref Matrix viewtoworld, ref Matrix projection, ref Matrix projectiontoview);
 
         /// <summary>
         /// Sets the view and projection matrices and parameters in an effect.
@@ -100,7 +94,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects {
         /// <param name="viewtoworld">Inverse transpose of the view transformation.</param>
         /// <param name="projection">Projection transformation.</param>
         /// <param name="projectiontoview">Inverse transpose of the projection transformation.</param>
-        void SetViewAndProjection(XnaMatrix view, XnaMatrix viewtoworld, XnaMatrix projection, XnaMatrix projectiontoview);
+        void SetViewAndProjection(Matrix view, Matrix viewtoworld, Matrix projection, Matrix projectiontoview);
     }
 
     #endregion IRenderableEffect

@@ -1,7 +1,4 @@
 using System;
-using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
-using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
-using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
     #region SpriteSortMode

@@ -1,5 +1,4 @@
 using BraveTo.SunBurn.Framework.Primitives;
-using XnaMatrix = BraveTo.SunBurn.Framework.Primitives.Matrix;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
     /// <summary>
@@ -12,6 +11,6 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
         /// <remarks>
         /// Typically orthographic.
         /// </remarks>
-        XnaMatrix Projection { get; set; }
+        Matrix Projection { get; set; }
     }
 }

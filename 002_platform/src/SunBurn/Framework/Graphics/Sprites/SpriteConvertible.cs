@@ -1,6 +1,4 @@
-using XnaVector2 = BraveTo.SunBurn.Framework.Primitives.Vector2;
-using XnaVector3 = BraveTo.SunBurn.Framework.Primitives.Vector3;
-using XnaVector4 = BraveTo.SunBurn.Framework.Primitives.Vector4;
+using BraveTo.SunBurn.Framework.Primitives;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
     /// <summary>
@@ -13,7 +11,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
         /// </summary>
         /// <param name="sprite">Sprite object to initialize.</param>
         /// <param name="spriteCorner">Corner to the sprite's position.</param>
-        void SetData(Sprite sprite, ref XnaVector2 spriteCorner);
+        void SetData(Sprite sprite, ref Vector2 spriteCorner);
 
         /// <summary>
         /// Instructs the convertible to provide its sprite representation including size,
@@ -23,6 +21,6 @@ namespace BraveTo.SunBurn.Framework.Graphics.Sprites {
         /// <param name="spriteCorner">Corner to the sprite's position.</param>
         /// <param name="projectionScale">Projection scale-- the reciprocal of sprite batch dimensions.</param>
         /// <param name="projectionOffset">Projection offset (-1 for x, and 1 for y.)</param>
-        void SetData(Sprite sprite, ref XnaVector2 spriteCorner, ref XnaVector2 projectionScale, ref XnaVector2 projectionOffset);
+        void SetData(Sprite sprite, ref Vector2 spriteCorner, ref Vector2 projectionScale, ref Vector2 projectionOffset);
     }
 }
