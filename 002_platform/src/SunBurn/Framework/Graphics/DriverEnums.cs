@@ -57,7 +57,7 @@ namespace BraveTo.SunBurn.Framework.Graphics {
 
     #endregion Fill
 
-    #region MultiSample
+    #region IPresentationParameters
 
     /// <summary>
     /// Specifies the type of windows device to perform 3D rendering in.
@@ -107,7 +107,7 @@ namespace BraveTo.SunBurn.Framework.Graphics {
         bool VerticalSynchronization { get; }
     }
 
-    #endregion MultiSample
+    #endregion IPresentationParameters
 
     #region PrimitiveType
 

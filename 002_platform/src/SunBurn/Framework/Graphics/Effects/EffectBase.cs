@@ -1,7 +1,7 @@
 using BraveTo.SunBurn.Framework.Primitives;
 
 namespace BraveTo.SunBurn.Framework.Graphics.Effects {
-    #region EffectParameterType
+    #region EffectParameterClass
 
     /// <summary>
     /// Defines the types of parameters that can be stored in an effect.
@@ -28,7 +28,7 @@ namespace BraveTo.SunBurn.Framework.Graphics.Effects {
         Object = 3
     }
 
-    #endregion EffectParameterType
+    #endregion EffectParameterClass
 
     /// <summary>
     /// Specifies how compiled effects are applied during the course of game.
