@@ -5,14 +5,19 @@ using BraveTo.SunBurn.Framework.Primitives;
 namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
 {
     /// <summary>
-    /// Defines a VertexFormat with a position and texture coordinate.
+    /// Defines a VertexFormat with a position, normal, and texture.
     /// </summary>
-    public struct VertexPositionTexture : IVertexFormat, ISpriteConvertible
+    public struct VertexPositionNormalTexture : IVertexFormat, ISpriteConvertible
     {
         /// <summary>
         /// Vertex position.
         /// </summary>
         public Vector3 Position;
+
+        /// <summary>
+        /// Vertex normal.
+        /// </summary>
+        public Vector3 Normal;
 
         /// <summary>
         /// Vertex texture coordinate.
@@ -26,30 +31,34 @@ namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
             get { return VertexDeclarationStatic; }
         }
 
-        static VertexPositionTexture()
+        static VertexPositionNormalTexture()
         {
-            GraphicsDevice d = Platform.Instance.GraphicsDevice;
-            VertexDeclarationStatic = d.CreateVertexDeclaration
+            VertexDeclarationStatic = Platform.Instance.GraphicsDevice.CreateVertexDeclaration
             (
                 new[]
                 {
                     new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
-                    new VertexElement(12, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0)
+                    new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+                    new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0)
                 }
             );
         }
 
         /// <summary>
-        /// Initializes a new VertexPositionTexture with a position and texture.
+        /// Initializes a new VertexPositionNormalTexture with a specified position, normal, and texture coordinate.
         /// </summary>
-        public VertexPositionTexture(Vector3 position, Vector2 textureCoordinate)
+        public VertexPositionNormalTexture(Vector3 position, Vector3 normal, Vector2 textureCoordinate)
         {
             Position = position;
+            Normal = normal;
             TextureCoordinate = textureCoordinate;
         }
 
         public void SetData(Sprite sprite, ref Vector2 spriteCorner)
         {
+            Normal.X = 0;
+            Normal.Y = 0;
+            Normal.Z = -1;
             sprite.CalculateVertexPosition(ref spriteCorner, out Position);
             sprite.CalculateVertexUV(ref spriteCorner, out TextureCoordinate);
         }

@@ -5,19 +5,14 @@ using BraveTo.SunBurn.Framework.Primitives;
 namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
 {
     /// <summary>
-    /// Defines a VertexFormat with a position, normal, and texture.
+    /// Defines a VertexFormat with a position and texture coordinate.
     /// </summary>
-    public struct VertexPositionNormalTexture : IVertexFormat, ISpriteConvertible
+    public struct VertexPositionTexture : IVertexFormat, ISpriteConvertible
     {
         /// <summary>
         /// Vertex position.
         /// </summary>
         public Vector3 Position;
-
-        /// <summary>
-        /// Vertex normal.
-        /// </summary>
-        public Vector3 Normal;
 
         /// <summary>
         /// Vertex texture coordinate.
@@ -31,35 +26,29 @@ namespace BraveTo.SunBurn.Framework.Graphics.Buffers.Formats
             get { return VertexDeclarationStatic; }
         }
 
-        static VertexPositionNormalTexture()
+        static VertexPositionTexture()
         {
-            GraphicsDevice d = Platform.Instance.GraphicsDevice;
-            VertexDeclarationStatic = d.CreateVertexDeclaration
+            VertexDeclarationStatic = Platform.Instance.GraphicsDevice.CreateVertexDeclaration
             (
                 new[]
                 {
                     new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
-                    new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
-                    new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0)
+                    new VertexElement(12, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0)
                 }
             );
         }
 
         /// <summary>
-        /// Initializes a new VertexPositionNormalTexture with a specified position, normal, and texture coordinate.
+        /// Initializes a new VertexPositionTexture with a position and texture.
         /// </summary>
-        public VertexPositionNormalTexture(Vector3 position, Vector3 normal, Vector2 textureCoordinate)
+        public VertexPositionTexture(Vector3 position, Vector2 textureCoordinate)
         {
             Position = position;
-            Normal = normal;
             TextureCoordinate = textureCoordinate;
         }
 
         public void SetData(Sprite sprite, ref Vector2 spriteCorner)
         {
-            Normal.X = 0;
-            Normal.Y = 0;
-            Normal.Z = -1;
             sprite.CalculateVertexPosition(ref spriteCorner, out Position);
             sprite.CalculateVertexUV(ref spriteCorner, out TextureCoordinate);
         }
